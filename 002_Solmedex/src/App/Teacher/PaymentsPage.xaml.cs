@@ -1,0 +1,102 @@
+using Plugin.FirebasePushNotification;
+using Solmedex.Helpers;
+using Solmedex.Model.Views;
+using Solmedex.Services;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Solmedex.Teacher
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PaymentsPage : ContentPage
+    {
+        public string FinalSalary { get; private set; }
+        public string Paid { get; private set; }
+        public string Remain { get; private set; }
+
+        public bool FooterIsVisible { get; private set; }
+        private bool _firstAppearance = true;
+        public PaymentsPage()
+        {
+            InitializeComponent();
+            MessagingCenter.Subscribe<PaymentDetailsPage>(this, "RefreshPersPayment", (sender) =>
+            {
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    GetPayments().ConfigureAwait(true);
+
+                }
+            });
+        }
+
+        protected async override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (_firstAppearance)
+            {
+                _firstAppearance = false;
+
+
+
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    await GetPayments();
+                }
+                else
+                {
+                    var toast_13 = "اینترنت شما قطع است";
+                    DependencyService.Get<IMessage>().ShortTime(toast_13);
+                }
+            }
+        }
+
+        private async Task GetPayments()
+        {
+            try
+            {
+                DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
+                DependencyService.Get<ILodingPageService>().ShowLoadingPage();
+                var obj = new ApiTeacher();
+                var result =await obj.SelectAllPersonelPaymentAsync(Settings.Company_ID, Settings.Branch_ID, Settings.Customer_ID,Helpers.Settings.AccessToken);
+                if (result!=null)
+                {
+                    FinalSalary = result.Sum(x=>x.Payable).ToString("N0");
+                    Paid = result.Sum(x => x.PricePaying).ToString("N0");
+                    Remain = result.Sum(x => x.Remained).ToString("N0");
+                    PaymentsListView.ItemsSource = result;
+                    FooterIsVisible = result.Count == 0;
+                    BindingContext = null;
+                    BindingContext = this;
+                }
+
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                if (ex.Message.Contains("401"))
+                {
+                    await Navigation.PushAsync(new Login());
+                }
+                else
+                {
+                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                }
+            }
+        }
+
+        private async void Handle_Clicked(object sender, EventArgs e)
+        {
+            var obj = (sender as Frame).BindingContext as PersonelPayment;
+            var page = new PaymentDetailsPage
+            {
+                BindingContext = obj
+            };
+            await Navigation.PushAsync(page);
+        }
+    }
+}

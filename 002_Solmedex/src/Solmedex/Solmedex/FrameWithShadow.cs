@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Solmedex
+{
+    public class FrameWithShadow : Frame
+    {
+    }
+}
