@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Solmedex.Messaging
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ViewMessagePage : ContentPage
+    {
+        public ViewMessagePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

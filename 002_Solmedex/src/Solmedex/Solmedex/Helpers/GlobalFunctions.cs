@@ -1,0 +1,67 @@
+using System;
+using System.Globalization;
+using System.Text;
+
+namespace Solmedex.Helpers
+{
+    public static class GlobalFunctions
+    {
+        private static readonly PersianCalendar persianCalendar = new PersianCalendar();
+
+        private static readonly string[] monthNames =
+        {
+            "فروردین", "اردیبهشت", "خرداد", "تیر", "مرداد", "شهریور",
+            "مهر", "آبان", "آذر", "دی", "بهمن", "اسفند"
+        };
+
+        private static readonly string[] dayNames =
+        {
+            "یکشنبه", "دوشنبه", "سه شنبه", "چهارشنبه", "پنجشنبه", "جمعه", "شنبه"
+        };
+
+        public static string PersianArabicNumberToEnglish(string text)
+        {
+            var result = new StringBuilder(text.Length);
+            foreach (char c in text)
+            {
+                if (c >= '۰' && c <= '۹')
+                {
+                    result.Append((char)('0' + c - '۰'));
+                }
+                else if (c >= '٠' && c <= '٩')
+                {
+                    result.Append((char)('0' + c - '٠'));
+                }
+                else
+                {
+                    result.Append(c);
+                }
+            }
+            return result.ToString();
+        }
+
+        public static string PersianDate(DateTime date)
+        {
+            return persianCalendar.GetYear(date).ToString() + "/" +
+                persianCalendar.GetMonth(date).ToString("00") + "/" +
+                persianCalendar.GetDayOfMonth(date).ToString("00");
+        }
+
+        public static string PersianDayOfWeek(DateTime date)
+        {
+            return dayNames[(int)persianCalendar.GetDayOfWeek(date)];
+        }
+
+        public static string PersianDateLong(DateTime date)
+        {
+            return PersianDayOfWeek(date) + " " + persianCalendar.GetDayOfMonth(date) + " " +
+                monthNames[persianCalendar.GetMonth(date) - 1] + " " + persianCalendar.GetYear(date);
+        }
+
+        public static DateTime ConvertPersianDate(string persianDate)
+        {
+            var parts = PersianArabicNumberToEnglish(persianDate).Split('/');
+            return persianCalendar.ToDateTime(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), 0, 0, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Solmedex
+{
+    public class MainPageMenuItem
+    {
+        public int Id { get; set; }
+        public string Title { get; set; }
+        public string Icon { get; set; }
+        public Type TargetType { get; set; }
+        public string CommandName { get; set; }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+
+namespace Solmedex.Model.Tables
+{
+    public class Pub_Company
+    {
+        public long Company_ID { get; set; }
+        public string Company_Name { get; set; }
+    }
+
+    public class Pub_Branch
+    {
+        public long Branch_ID { get; set; }
+        public string Branch_Name { get; set; }
+        public long Branch_Company_Ref { get; set; }
+    }
+
+    public class Pub_MessageUser
+    {
+        public long Message_UserID { get; set; }
+        public string Message_Title { get; set; }
+        public string Message_Text { get; set; }
+        public string Message_Date { get; set; }
+        public string Create_UserName_and_Family_sender { get; set; }
+        public string Create_UserName_sender { get; set; }
+        public string UserName_and_Family_recipient { get; set; }
+        public bool IsRead { get; set; }
+        public bool ShowRecipient { get; set; } = false;
+    }
+
+    public class Req_Request
+    {
+        public long Request_ID { get; set; }
+        public string Request_Title { get; set; }
+        public string Request_Text { get; set; }
+        public string Request_Date { get; set; }
+        public string Customer_NameFamily { get; set; }
+    }
+
+    public class Req_RequestComment
+    {
+        public long RequestComment_ID { get; set; }
+        public long RequestComment_Request_Ref { get; set; }
+        public string RequestComment_Text { get; set; }
+        public string RequestComment_Date { get; set; }
+        public string User_NameFamily { get; set; }
+        public bool IsIncoming { get; set; }
+    }
+
+    public class Req_Idea
+    {
+        public long Idea_ID { get; set; }
+        public long Idea_Company_Ref { get; set; }
+        public string Idea_Text { get; set; }
+    }
+
+    public class Pub_NotificationDevice
+    {
+        public long NotificationDevice_ID { get; set; }
+        public long NotificationDevice_Customer_Ref { get; set; }
+        public string NotificationDevice_DeviceToken { get; set; }
+    }
+
+    public class App_Attendance
+    {
+        public long Attendance_ID { get; set; }
+        public long Attendance_Customer_Ref { get; set; }
+        public long Attendance_Branch_Ref { get; set; }
+        public DateTime Attendance_Date { get; set; }
+        public int Attendance_Kind { get; set; }
+        public string Customer_NameFamily { get; set; }
+        public string Branch_Name { get; set; }
+        public string Attendance_KindText => Attendance_Kind == 0 ? "ورود" : "خروج";
+    }
+}

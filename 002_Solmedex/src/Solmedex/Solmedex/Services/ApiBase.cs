@@ -1,0 +1,81 @@
+using Newtonsoft.Json;
+using Solmedex.Helpers;
+using Solmedex.Model.Tables;
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Solmedex.Services
+{
+    public class ApiBase
+    {
+        public static string AppVersion = "1.0.0";
+        protected static readonly HttpClient client = new HttpClient();
+
+        public async Task<string> GetVersionAsync()
+        {
+            return ToText(await GetAsync("Base", null, null));
+        }
+
+        public async Task<string> GetAppFileNameAsync()
+        {
+            return ToText(await GetAsync("Base", null, null));
+        }
+
+        public async Task<string> GetCompanyMoneyUnitAsync(string companyId)
+        {
+            return ToText(await GetAsync("Base", new { companyId }, null));
+        }
+
+        public async Task<Pub_Company> SelectDefaultCompanyAsync()
+        {
+            var companyId = Settings.Company_ID;
+            return JsonConvert.DeserializeObject<Pub_Company>(await GetAsync("Base", new { companyId }, Settings.AccessToken));
+        }
+
+        protected static async Task<string> GetAsync(string area, object query, string token, [CallerMemberName] string method = null)
+        {
+            var url = Url(area, method);
+            if (query != null)
+            {
+                url += "?" + string.Join("&", query.GetType().GetProperties()
+                    .Select(p => p.Name + "=" + Uri.EscapeDataString(Convert.ToString(p.GetValue(query)))));
+            }
+            return await SendAsync(new HttpRequestMessage(HttpMethod.Get, url), token);
+        }
+
+        protected static async Task<string> PostAsync(string area, object body, string token, [CallerMemberName] string method = null)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, Url(area, method))
+            {
+                Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")
+            };
+            return await SendAsync(request, token);
+        }
+
+        protected static string ToText(string json)
+        {
+            return json.Replace("\\", "").Trim('"');
+        }
+
+        private static string Url(string area, string method)
+        {
+            return Settings.API_URL + "/api/" + area + "/" + method.Substring(0, method.Length - "Async".Length);
+        }
+
+        private static async Task<string> SendAsync(HttpRequestMessage request, string token)
+        {
+            if (!string.IsNullOrEmpty(token))
+            {
+                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            }
+            var response = await client.SendAsync(request);
+            response.EnsureSuccessStatusCode();
+            return await response.Content.ReadAsStringAsync();
+        }
+    }
+}

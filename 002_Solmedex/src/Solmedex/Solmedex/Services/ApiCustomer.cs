@@ -1,0 +1,35 @@
+using Newtonsoft.Json;
+using Solmedex.Model.Tables;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Solmedex.Services
+{
+    public class ApiCustomer : ApiBase
+    {
+        public async Task<bool> isCustomerTeacherAsync(string branchId, string customerId, string token)
+        {
+            return JsonConvert.DeserializeObject<bool>(await GetAsync("Customer", new { branchId, customerId }, token));
+        }
+
+        public async Task<List<Pub_Company>> SelectCustomerCompanyAsync(string userId, string token)
+        {
+            return JsonConvert.DeserializeObject<List<Pub_Company>>(await GetAsync("Customer", new { userId }, token));
+        }
+
+        public async Task<List<Pub_Branch>> SelectAllCustomerBranchAsync(string username, long companyId, string token)
+        {
+            return JsonConvert.DeserializeObject<List<Pub_Branch>>(await GetAsync("Customer", new { username, companyId }, token));
+        }
+
+        public async Task<List<Pub_Branch>> SelectAllCustomerBranchWithKindAsync(string username, long companyId, string token, string kind)
+        {
+            return JsonConvert.DeserializeObject<List<Pub_Branch>>(await GetAsync("Customer", new { username, companyId, kind }, token));
+        }
+
+        public async Task<string> RefreshDeviceTokenAsync(Pub_NotificationDevice device, string token)
+        {
+            return ToText(await PostAsync("Customer", device, token));
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Solmedex.Staff
+{
+    public class StaffMDPage : RoleMDPage
+    {
+    }
+}

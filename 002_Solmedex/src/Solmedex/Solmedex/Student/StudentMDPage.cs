@@ -1,0 +1,6 @@
+namespace Solmedex.Student
+{
+    public class StudentMDPage : RoleMDPage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Solmedex.Teacher
+{
+    public class TeacherMDPage : RoleMDPage
+    {
+    }
+}
