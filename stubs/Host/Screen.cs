@@ -49,7 +49,7 @@ namespace Solmedex.Host
                 {
                     var menu = Descendants(md.Master).OfType<ListView>().FirstOrDefault();
                     var items = menu == null ? new List<string>() : menu.TemplatedItems.Select(CellText).ToList();
-                    sb.AppendLine("menu" + (md.IsPresented ? " (open)" : "") + ": " + string.Join(" | ", items));
+                    sb.AppendLine("menu of " + md.GetType().Name + (md.IsPresented ? " (open)" : "") + ": " + string.Join(" | ", items));
                 }
                 if (p is TabbedPage tabs)
                 {
