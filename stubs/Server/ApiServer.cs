@@ -18,8 +18,9 @@ namespace SolmedexServer
             builder.WebHost.UseUrls("http://127.0.0.1:" + port);
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
             builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping);
-            var app = builder.Build();
             var db = new Db(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            builder.Services.AddSingleton(db);
+            var app = builder.Build();
             var tokens = new ConcurrentDictionary<string, (string User, DateTime Expires)>();
 
             app.Use(async (context, next) =>
