@@ -93,6 +93,13 @@ namespace Solmedex.Tests
         }
 
         [Fact]
+        public void SelectBranchRefusesAModuleThatIsOff()
+        {
+            LogIn("1000000011");
+            Assert.Contains("alert: پیام: ماٰژول دانشپذیران فعال نمی باشد", Run("pick pickerBranch 1", "tap ادامه"));
+        }
+
+        [Fact]
         public void RolePageOpensItsMenuPagesAndLogsOut()
         {
             LogIn("1000000006");
