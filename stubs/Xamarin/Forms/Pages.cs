@@ -7,15 +7,6 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
-    public enum MasterBehavior
-    {
-        Default,
-        SplitOnLandscape,
-        Split,
-        Popover,
-        SplitOnPortrait
-    }
-
     public interface INavigation
     {
         IReadOnlyList<Page> NavigationStack { get; }
@@ -26,15 +17,9 @@ namespace Xamarin.Forms
 
         Task<Page> PopAsync(bool animated = true);
 
-        Task PopToRootAsync(bool animated = true);
-
         Task PushModalAsync(Page page, bool animated = true);
 
         Task<Page> PopModalAsync(bool animated = true);
-
-        void InsertPageBefore(Page page, Page before);
-
-        void RemovePage(Page page);
     }
 
     internal sealed class NavigationProxy : INavigation
@@ -67,12 +52,6 @@ namespace Xamarin.Forms
             return owner == null ? PopModalAsync() : owner.PopAsync();
         }
 
-        public Task PopToRootAsync(bool animated = true)
-        {
-            owner?.PopToRoot();
-            return Task.CompletedTask;
-        }
-
         public Task PushModalAsync(Page page, bool animated = true)
         {
             Application.Current.PushModal(page);
@@ -82,16 +61,6 @@ namespace Xamarin.Forms
         public Task<Page> PopModalAsync(bool animated = true)
         {
             return Task.FromResult(Application.Current.PopModal());
-        }
-
-        public void InsertPageBefore(Page page, Page before)
-        {
-            owner?.Insert(page, before);
-        }
-
-        public void RemovePage(Page page)
-        {
-            owner?.Remove(page);
         }
     }
 
@@ -318,33 +287,6 @@ namespace Xamarin.Forms
             }
             return page;
         }
-
-        internal void PopToRoot()
-        {
-            while (stack.Count > 2)
-            {
-                stack.RemoveAt(stack.Count - 2);
-            }
-            Pop();
-        }
-
-        internal void Insert(Page page, Page before)
-        {
-            page.Parent = this;
-            stack.Insert(stack.IndexOf(before), page);
-        }
-
-        internal void Remove(Page page)
-        {
-            if (page == CurrentPage)
-            {
-                Pop();
-            }
-            else
-            {
-                stack.Remove(page);
-            }
-        }
     }
 
     public class MasterDetailPage : Page
@@ -365,8 +307,6 @@ namespace Xamarin.Forms
         }
 
         public bool IsPresented { get; set; }
-
-        public MasterBehavior MasterBehavior { get; set; }
 
         internal override IEnumerable<Page> ShownPages
         {
@@ -467,8 +407,6 @@ namespace Xamarin.Forms
         }
 
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
-
-        public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
 
         internal IReadOnlyList<Page> ModalStack
         {
