@@ -81,9 +81,19 @@ namespace SolmedexServer
             return (string)context.Items["user"];
         }
 
+        private static string CustomerOfUser(Db db, string userId)
+        {
+            return db.Row("Users", "User_ID", userId).S("Customer_ID");
+        }
+
+        private static string CustomerName(Db db, string customerId)
+        {
+            return db.Row("Pub_Customer", "Customer_ID", customerId).S("Customer_NameFamily");
+        }
+
         private static string NameOf(Db db, string userId)
         {
-            return db.Row("Pub_Customer", "Customer_ID", db.Row("Users", "User_ID", userId).S("Customer_ID")).S("Customer_NameFamily");
+            return CustomerName(db, CustomerOfUser(db, userId));
         }
 
         private static IEnumerable<JsonNode> Branches(Db db, string customerId, string companyId, string kind)
@@ -115,16 +125,14 @@ namespace SolmedexServer
 
         private static void MapUsers(WebApplication app, Db db)
         {
-            string CustomerOf(string userId) => db.Row("Users", "User_ID", userId).S("Customer_ID");
-
             app.MapGet("/api/Users/getUserCompanyCount", (string userId) =>
-                Branches(db, CustomerOf(userId), null, null).Select(b => b.S("Branch_Company_Ref")).Distinct().Count());
+                Branches(db, CustomerOfUser(db, userId), null, null).Select(b => b.S("Branch_Company_Ref")).Distinct().Count());
             app.MapGet("/api/Users/getUserCompanyID", (string userId) =>
-                Branches(db, CustomerOf(userId), null, null).Select(b => b.L("Branch_Company_Ref")).FirstOrDefault());
+                Branches(db, CustomerOfUser(db, userId), null, null).Select(b => b.L("Branch_Company_Ref")).FirstOrDefault());
             app.MapGet("/api/Users/getUserBranchCount", (string userId, string companyId) =>
-                Branches(db, CustomerOf(userId), companyId, null).Count());
+                Branches(db, CustomerOfUser(db, userId), companyId, null).Count());
             app.MapGet("/api/Users/getUserBranchID", (string userId, string companyId) =>
-                Branches(db, CustomerOf(userId), companyId, null).Select(b => b.L("Branch_ID")).FirstOrDefault());
+                Branches(db, CustomerOfUser(db, userId), companyId, null).Select(b => b.L("Branch_ID")).FirstOrDefault());
             app.MapGet("/api/Users/SelectModules", (string companyId) =>
             {
                 var company = db.Row("Pub_Company", "Company_ID", companyId);
@@ -234,7 +242,7 @@ namespace SolmedexServer
                     .Select(a =>
                     {
                         var attendance = a.Pick("Attendance_ID", "Attendance_Customer_Ref", "Attendance_Branch_Ref", "Attendance_Date", "Attendance_Kind");
-                        attendance["Customer_NameFamily"] = db.Row("Pub_Customer", "Customer_ID", a.S("Attendance_Customer_Ref")).S("Customer_NameFamily");
+                        attendance["Customer_NameFamily"] = CustomerName(db, a.S("Attendance_Customer_Ref"));
                         attendance["Branch_Name"] = db.Row("Pub_Branch", "Branch_ID", a.S("Attendance_Branch_Ref")).S("Branch_Name");
                         return attendance;
                     });
@@ -244,7 +252,7 @@ namespace SolmedexServer
                     .Select(r =>
                     {
                         var request = r.Pick("Request_ID", "Request_Title", "Request_Text", "Request_Date");
-                        request["Customer_NameFamily"] = db.Row("Pub_Customer", "Customer_ID", r.S("Request_Customer_Ref")).S("Customer_NameFamily");
+                        request["Customer_NameFamily"] = CustomerName(db, r.S("Request_Customer_Ref"));
                         return request;
                     }));
             app.MapGet("/api/Admin/SelectRequestComments", (string requestId, HttpContext context) =>
@@ -280,7 +288,7 @@ namespace SolmedexServer
             app.MapGet("/api/Customer/isCustomerTeacher", (string branchId, string customerId) =>
                 db["Pub_BranchCustomer"].Any(m => m.S("BranchCustomer_Branch_Ref") == branchId && m.S("BranchCustomer_Customer_Ref") == customerId && m.S("BranchCustomer_Kind") == "2"));
             app.MapGet("/api/Customer/SelectCustomerCompany", (string userId) =>
-                Branches(db, db.Row("Users", "User_ID", userId).S("Customer_ID"), null, null)
+                Branches(db, CustomerOfUser(db, userId), null, null)
                     .Select(b => b.S("Branch_Company_Ref")).Distinct()
                     .Select(c => db.Row("Pub_Company", "Company_ID", c).Pick("Company_ID", "Company_Name")));
             app.MapGet("/api/Customer/SelectAllCustomerBranch", (string username, string companyId) =>
