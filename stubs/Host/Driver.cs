@@ -1,10 +1,19 @@
 // Stands in for the phone's user: runs the app on a UI thread, takes commands, prints the screen.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Plugin.DownloadManager;
+using Plugin.Geolocator;
+using Plugin.Media;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -25,6 +34,10 @@ namespace Solmedex.Host
             "  tab <title>                           choose a tab\n" +
             "  yes | no                              answer the pending alert (accept | cancel)\n" +
             "  back                                  close the popup, else the modal page, else go back a page\n" +
+            "  open <class> [argument...] [property=argument...]\n" +
+            "                                        create an app class and show it, or call its Show and print the result\n" +
+            "  gps <latitude> <longitude>            the position that the GPS reports\n" +
+            "  photo <file>                          the picture that the gallery returns next\n" +
             "  screen                                print the screen again\n" +
             "  help                                  this text";
 
@@ -69,6 +82,7 @@ namespace Solmedex.Host
             _ = HttpWatch.InFlight;
             Launcher.Opened.Clear();
             MessageToast.Shown.Clear();
+            Screen.Results.Clear();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
             {
                 lock (alerts)
@@ -234,6 +248,15 @@ namespace Solmedex.Host
                 case "back":
                     Back(chain);
                     break;
+                case "open":
+                    Open(rest);
+                    break;
+                case "gps":
+                    CrossGeolocator.Current.SetPosition(Coordinate(args.FirstOrDefault()), Coordinate(args.Length > 1 ? args[1] : null));
+                    break;
+                case "photo":
+                    CrossMedia.Current.NextPicture = File.Exists(rest) ? Path.GetFullPath(rest) : throw new HostException("no file " + rest);
+                    break;
                 default:
                     throw new HostException("unknown command " + command + " (help lists them)");
             }
@@ -260,6 +283,107 @@ namespace Solmedex.Host
                 throw new HostException("item " + index + " of " + args[0] + " holds no views");
             }
             Tap(Find<Element>(root, args[2], true), () => list.NotifyRowTapped(index, cells[index]));
+        }
+
+        private void Open(string rest)
+        {
+            var words = Words(rest);
+            var name = words.FirstOrDefault() ?? throw new HostException("name a class");
+            var type = typeof(App).Assembly.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName.EndsWith("." + name))
+                ?? throw new HostException("no class " + name);
+            var properties = words.Skip(1).Where(w => Regex.IsMatch(w, @"^\w+=")).ToList();
+            var arguments = words.Skip(1).Except(properties).ToList();
+            var show = type.GetMethod("Show");
+            var navigation = Screen.Chain(false).Last().Navigation;
+            var byShow = show != null && arguments.Count > 0 && show.GetParameters().Length == arguments.Count;
+            var constructor = byShow ? type.GetConstructor(Type.EmptyTypes)
+                : type.GetConstructors().FirstOrDefault(c => c.GetParameters().Count(p => p.ParameterType != typeof(INavigation)) == arguments.Count)
+                ?? throw new HostException(name + " takes no " + arguments.Count + " arguments");
+            var target = constructor.Invoke(Arguments(constructor.GetParameters(), byShow ? new List<string>() : arguments, navigation));
+            foreach (var property in properties)
+            {
+                var pair = property.Split('=', 2);
+                var member = type.GetProperty(pair[0]) ?? throw new HostException("no property " + pair[0]);
+                member.SetValue(target, Argument(pair[1], member.PropertyType));
+            }
+            if (show != null)
+            {
+                var task = (Task)show.Invoke(target, Arguments(show.GetParameters(), byShow ? arguments : new List<string>(), navigation));
+                task.ContinueWith(t =>
+                {
+                    var value = t.GetType().GetProperty("Result")?.GetValue(t);
+                    lock (Screen.Results)
+                    {
+                        Screen.Results.Add(value as string ?? JsonConvert.SerializeObject(value));
+                    }
+                }, TaskContinuationOptions.OnlyOnRanToCompletion);
+            }
+            else if (target is PopupPage popup)
+            {
+                Fire(PopupNavigation.Instance.PushAsync(popup));
+            }
+            else
+            {
+                Fire(navigation.PushAsync((Page)target));
+            }
+        }
+
+        private static object[] Arguments(ParameterInfo[] parameters, List<string> words, INavigation navigation)
+        {
+            var queue = new Queue<string>(words);
+            return parameters.Select(p => p.ParameterType == typeof(INavigation) ? navigation : Argument(queue.Dequeue(), p.ParameterType)).ToArray();
+        }
+
+        private static object Argument(string word, Type type)
+        {
+            var brace = word.IndexOf('{');
+            if (word == "null")
+            {
+                return null;
+            }
+            if (word == "[]")
+            {
+                return Activator.CreateInstance(type.IsInterface ? typeof(List<>).MakeGenericType(type.GetGenericArguments()) : type);
+            }
+            if (brace > 0)
+            {
+                var model = typeof(App).Assembly.GetTypes().FirstOrDefault(t => t.Name == word.Substring(0, brace)) ?? throw new HostException("no model " + word);
+                return JsonConvert.DeserializeObject(word.Substring(brace), model);
+            }
+            return Convert.ChangeType(word, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
+        }
+
+        private static List<string> Words(string text)
+        {
+            var words = new List<string>();
+            var word = new StringBuilder();
+            var depth = 0;
+            foreach (var c in text + " ")
+            {
+                depth += c == '{' ? 1 : c == '}' ? -1 : 0;
+                if (c == ' ' && depth == 0)
+                {
+                    if (word.Length > 0)
+                    {
+                        words.Add(word.ToString());
+                    }
+                    word.Clear();
+                }
+                else
+                {
+                    word.Append(c);
+                }
+            }
+            return words;
+        }
+
+        private static double Coordinate(string text)
+        {
+            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number))
+            {
+                throw new HostException("give a latitude and a longitude");
+            }
+            return number;
         }
 
         private static void Back(List<Page> chain)

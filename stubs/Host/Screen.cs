@@ -12,11 +12,13 @@ namespace Solmedex.Host
 {
     public static class Screen
     {
-        public static List<Page> Chain()
+        public static List<string> Results { get; } = new List<string>();
+
+        public static List<Page> Chain(bool popups = true)
         {
             var chain = new List<Page>();
             var main = Application.Current?.MainPage;
-            var page = PopupNavigation.Instance.PopupStack.LastOrDefault()
+            var page = (popups ? PopupNavigation.Instance.PopupStack.LastOrDefault() : null)
                 ?? main?.Navigation.ModalStack.LastOrDefault()
                 ?? main;
             while (page != null)
@@ -77,6 +79,10 @@ namespace Solmedex.Host
             foreach (var opened in Take(Launcher.Opened))
             {
                 sb.AppendLine("opened: " + opened);
+            }
+            foreach (var result in Take(Results))
+            {
+                sb.AppendLine("result: " + result);
             }
             foreach (var error in errors)
             {
@@ -240,6 +246,8 @@ namespace Solmedex.Host
                     return list.TemplatedItems.Count + " items";
                 case BadgeView badge:
                     return badge.BadgeText ?? "";
+                case Image { Source: StreamImageSource }:
+                    return "(picture)";
                 case ActivityIndicator indicator:
                     return indicator.IsRunning ? "running" : null;
                 default:

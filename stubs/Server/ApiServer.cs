@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 
 namespace SolmedexServer
 {
-    public static class ApiServer
+    public static partial class ApiServer
     {
         private const int ExpiresIn = 86400;
         private static readonly string[] Open = { "/api/Base/GetVersion", "/api/Base/GetAppFileName", "/api/Base/GetCompanyMoneyUnit", "/api/Users/SendPassword" };
@@ -68,6 +68,9 @@ namespace SolmedexServer
             MapUsers(app, db);
             MapAdmin(app, db);
             MapCustomer(app, db);
+            MapTeacher(app, db);
+            MapStudent(app, db);
+            MapProfile(app, db);
             return app;
         }
 
@@ -112,6 +115,28 @@ namespace SolmedexServer
 
         private static void MapBase(WebApplication app, Db db)
         {
+            var files = new ConcurrentDictionary<string, byte[]>();
+            app.MapPost("/api/Base/UploadImage", async (HttpRequest request) =>
+            {
+                var file = (await request.ReadFormAsync()).Files.FirstOrDefault();
+                if (file == null)
+                {
+                    return Results.BadRequest("فایلی ارسال نشده است");
+                }
+                var name = Guid.NewGuid().ToString("N") + Path.GetExtension(file.FileName);
+                using (var stream = new MemoryStream())
+                {
+                    await file.CopyToAsync(stream);
+                    files[name] = stream.ToArray();
+                }
+                return Str(request.Scheme + "://" + request.Host + "/Files/" + name);
+            }).DisableAntiforgery();
+            app.MapGet("/Files/{name}", (string name) =>
+                files.TryGetValue(name, out var bytes) ? Results.File(bytes, "application/octet-stream") : Results.NotFound());
+            app.MapGet("/api/Base/SelectBranch", (string branchId) =>
+                db.Row("Pub_Branch", "Branch_ID", branchId)?.Pick("Branch_ID", "Branch_Name", "Branch_Company_Ref", "Branch_Latitude", "Branch_Longitude", "Branch_Radius"));
+            app.MapGet("/api/Base/SelectClassRooms", (string classId) =>
+                db["Edu_ClassRoom"].Where(r => r.S("ClassRoom_Class_Ref") == classId));
             app.MapGet("/api/Base/GetVersion", () => Str(db.Settings.S("Version")));
             app.MapGet("/api/Base/GetAppFileName", () => Str(db.Settings.S("AppFileName")));
             app.MapGet("/api/Base/GetCompanyMoneyUnit", (string companyId) =>

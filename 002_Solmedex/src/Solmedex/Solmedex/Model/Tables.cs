@@ -13,6 +13,16 @@ namespace Solmedex.Model.Tables
         public long Branch_ID { get; set; }
         public string Branch_Name { get; set; }
         public long Branch_Company_Ref { get; set; }
+        public double Branch_Latitude { get; set; }
+        public double Branch_Longitude { get; set; }
+        public double Branch_Radius { get; set; }
+    }
+
+    public class Edu_ClassRoom
+    {
+        public long ClassRoom_ID { get; set; }
+        public string ClassRoom_Name { get; set; }
+        public string ClassRoom_Url { get; set; }
     }
 
     public class Pub_MessageUser

@@ -1,7 +1,10 @@
 using Newtonsoft.Json;
 using Solmedex.Helpers;
 using Solmedex.Model.Tables;
+using Plugin.Media.Abstractions;
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -35,6 +38,24 @@ namespace Solmedex.Services
         {
             var companyId = Settings.Company_ID;
             return JsonConvert.DeserializeObject<Pub_Company>(await GetAsync("Base", new { companyId }, Settings.AccessToken));
+        }
+
+        public async Task<Pub_Branch> SelectBranchAsync(string branchId)
+        {
+            return JsonConvert.DeserializeObject<Pub_Branch>(await GetAsync("Base", new { branchId }, Settings.AccessToken));
+        }
+
+        public async Task<List<Edu_ClassRoom>> SelectClassRoomsAsync(string classId, string token)
+        {
+            return JsonConvert.DeserializeObject<List<Edu_ClassRoom>>(await GetAsync("Base", new { classId }, token));
+        }
+
+        public async Task<string> UploadImage(MediaFile file, string token)
+        {
+            var content = new MultipartFormDataContent();
+            content.Add(new StreamContent(file.GetStream()), "file", Path.GetFileName(file.Path));
+            var request = new HttpRequestMessage(HttpMethod.Post, Url("Base", "UploadImageAsync")) { Content = content };
+            return ToText(await SendAsync(request, token));
         }
 
         protected static async Task<string> GetAsync(string area, object query, string token, [CallerMemberName] string method = null)

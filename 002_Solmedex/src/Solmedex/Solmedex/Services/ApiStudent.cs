@@ -1,0 +1,6 @@
+namespace Solmedex.Services
+{
+    public class ApiStudent : ApiBase
+    {
+    }
+}
