@@ -63,5 +63,15 @@ namespace Solmedex.Helpers
             var parts = PersianArabicNumberToEnglish(persianDate).Split('/');
             return persianCalendar.ToDateTime(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), 0, 0, 0, 0);
         }
+
+        public static double GetDistance(double latitude1, double longitude1, double latitude2, double longitude2)
+        {
+            const double earthRadius = 6371000;
+            double dLat = (latitude2 - latitude1) * Math.PI / 180;
+            double dLon = (longitude2 - longitude1) * Math.PI / 180;
+            double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) +
+                Math.Cos(latitude1 * Math.PI / 180) * Math.Cos(latitude2 * Math.PI / 180) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+            return earthRadius * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
+        }
     }
 }

@@ -1,3 +1,4 @@
+using Solmedex.Helpers;
 using System;
 
 namespace Solmedex.Model.Tables
@@ -81,5 +82,60 @@ namespace Solmedex.Model.Tables
         public string Customer_NameFamily { get; set; }
         public string Branch_Name { get; set; }
         public string Attendance_KindText => Attendance_Kind == 0 ? "ورود" : "خروج";
+    }
+
+    public class Pub_Department
+    {
+        public long Department_ID { get; set; }
+        public string Department_Name { get; set; }
+    }
+
+    public class Edu_Term
+    {
+        public long Term_ID { get; set; }
+        public string Term_Name { get; set; }
+    }
+
+    public class Edu_TeacherTime
+    {
+        public long TeacherTime_ID { get; set; }
+        public DateTime TeacherTime_BeginDate { get; set; }
+        public DateTime TeacherTime_EndDate { get; set; }
+        public long TeacherTime_Teacher_Ref { get; set; }
+        public string TeacherTime_FaBeginDate => GlobalFunctions.PersianDate(TeacherTime_BeginDate);
+        public string TeacherTime_FaEndDate => GlobalFunctions.PersianDate(TeacherTime_EndDate);
+    }
+
+    public class Edu_TeacherTimeDtl
+    {
+        public long TeacherTimeDtl_ID { get; set; }
+        public long TeacherTimeDtl_TeacherTime_Ref { get; set; }
+        public int TeacherTimeDtl_Day { get; set; }
+        public string TeacherTimeDtl_BeginTime { get; set; }
+        public string TeacherTimeDtl_EndTime { get; set; }
+    }
+
+    public class Edu_HomeWorkFile
+    {
+        public long HomeWorkFile_ID { get; set; }
+        public long HomeWorkFile_HomeWork_Ref { get; set; }
+        public string HomeWorkFile_Name { get; set; }
+        public string HomeWorkFile_Path { get; set; }
+    }
+
+    public class Edu_HomeWorkStudentFile
+    {
+        public long HomeWorkStudentFile_HomeWorkStudent_Ref { get; set; }
+        public DateTime HomeWorkStudentFile_Date { get; set; }
+        public string HomeWorkStudentFile_Path { get; set; }
+    }
+
+    public class Edu_HomeWorkFeedback
+    {
+        public long HomeWorkFeedback_HomeWorkStudent_Ref { get; set; }
+        public long HomeWorkFeedback_Teacher_Ref { get; set; }
+        public DateTime HomeWorkFeedback_Date { get; set; }
+        public string HomeWorkFeedback_FilePath { get; set; }
+        public string HomeWorkFeedback_Desc { get; set; }
     }
 }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
@@ -71,11 +72,17 @@ namespace Solmedex.Services
 
         protected static async Task<string> PostAsync(string area, object body, string token, [CallerMemberName] string method = null)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, Url(area, method))
+            return await SendAsync(PostRequest(area, body, method), token);
+        }
+
+        protected static async Task<HttpResponseMessage> PostResponseAsync(string area, object body, string token, [CallerMemberName] string method = null)
+        {
+            var response = await ResponseAsync(PostRequest(area, body, method), token);
+            if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
-                Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")
-            };
-            return await SendAsync(request, token);
+                response.EnsureSuccessStatusCode();
+            }
+            return response;
         }
 
         protected static string ToText(string json)
@@ -88,13 +95,26 @@ namespace Solmedex.Services
             return Settings.API_URL + "/api/" + area + "/" + method.Substring(0, method.Length - "Async".Length);
         }
 
-        private static async Task<string> SendAsync(HttpRequestMessage request, string token)
+        private static HttpRequestMessage PostRequest(string area, object body, string method)
+        {
+            return new HttpRequestMessage(HttpMethod.Post, Url(area, method))
+            {
+                Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")
+            };
+        }
+
+        private static async Task<HttpResponseMessage> ResponseAsync(HttpRequestMessage request, string token)
         {
             if (!string.IsNullOrEmpty(token))
             {
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             }
-            var response = await client.SendAsync(request);
+            return await client.SendAsync(request);
+        }
+
+        private static async Task<string> SendAsync(HttpRequestMessage request, string token)
+        {
+            var response = await ResponseAsync(request, token);
             response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync();
         }

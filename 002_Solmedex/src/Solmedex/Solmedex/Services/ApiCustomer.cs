@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Solmedex.Model.Tables;
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace Solmedex.Services
@@ -25,6 +26,21 @@ namespace Solmedex.Services
         public async Task<List<Pub_Branch>> SelectAllCustomerBranchWithKindAsync(string username, long companyId, string token, string kind)
         {
             return JsonConvert.DeserializeObject<List<Pub_Branch>>(await GetAsync("Customer", new { username, companyId, kind }, token));
+        }
+
+        public async Task<HttpResponseMessage> ConfirmPaymentAsync(string paymentId, string state, string token, string description)
+        {
+            return await PostResponseAsync("Customer", new { paymentId, state, description }, token);
+        }
+
+        public async Task<HttpResponseMessage> InsertAttendanceAsync(App_Attendance attendance, string token)
+        {
+            return await PostResponseAsync("Customer", attendance, token);
+        }
+
+        public async Task<List<App_Attendance>> SelectAllAppAttendanceAsync(string branchId, string customerId, string date, string all, string token)
+        {
+            return JsonConvert.DeserializeObject<List<App_Attendance>>(await GetAsync("Customer", new { branchId, customerId, date, all }, token));
         }
 
         public async Task<string> RefreshDeviceTokenAsync(Pub_NotificationDevice device, string token)

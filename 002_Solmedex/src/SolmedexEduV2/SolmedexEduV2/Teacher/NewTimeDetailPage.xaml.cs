@@ -1,7 +1,6 @@
 using Rg.Plugins.Popup.Services;
 using Solmedex.CustomRenders;
 using Solmedex.Model;
-using Solmedex.Model.StaticTables;
 using Solmedex.Model.Tables;
 using Solmedex.Services;
 using Solmedex.Views;

@@ -1,11 +1,8 @@
 using Plugin.FirebasePushNotification;
 using Solmedex.Helpers;
 using Solmedex.Model.Tables;
-using Solmedex.Model.ViewModels;
 using Solmedex.Model.Views;
-using Solmedex.Notice;
 using Solmedex.Services;
-using Solmedex.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Solmedex.Templates
+{
+    public class TeacherTemplate : ContentView
+    {
+    }
+}
