@@ -82,4 +82,43 @@ namespace Solmedex.Model.Tables
         public string Branch_Name { get; set; }
         public string Attendance_KindText => Attendance_Kind == 0 ? "ورود" : "خروج";
     }
+
+    public class Pub_PhoneType
+    {
+        public long PhoneType_ID { get; set; }
+        public string PhoneType_Name { get; set; }
+    }
+
+    public class Pub_CustomerPhoneRel
+    {
+        public long CustomerPhoneRel_ID { get; set; }
+        public long CustomerPhoneRel_Customer_Ref { get; set; }
+        public long CustomerPhoneRel_PhoneType_Ref { get; set; }
+        public string CustomerPhoneRel_Phone { get; set; }
+        public string CustomerPhoneRel_PhoneCaption { get; set; }
+        public bool CustomerPhoneRel_Sms { get; set; }
+    }
+
+    public class Pub_EducationHistory
+    {
+        public long EducationHistory_ID { get; set; }
+        public long EducationHistory_Customer_Ref { get; set; }
+        public string EducationHistory_Course { get; set; }
+        public string EducationHistory_University { get; set; }
+        public string EducationHistory_Teacher { get; set; }
+        public string EducationHistory_Score { get; set; }
+        public string EducationHistory_BeginDate { get; set; }
+        public string EducationHistory_EndDate { get; set; }
+        public string EducationHistory_Diploma { get; set; }
+        public string EducationHistory_Duration { get; set; }
+    }
+
+    public class Pub_AttachmentType
+    {
+        public long AttachmentType_ID { get; set; }
+        public string AttachmentType_Name { get; set; }
+        public bool AttachmentType_ForceForStudent { get; set; }
+        public bool AttachmentType_ForceForTeacher { get; set; }
+        public bool AttachmentType_ForceForPersonnel { get; set; }
+    }
 }

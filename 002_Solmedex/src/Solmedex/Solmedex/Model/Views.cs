@@ -10,4 +10,15 @@ namespace Solmedex.Model.Views
         public int RegistrationCount { get; set; }
         public long PaymentSum { get; set; }
     }
+
+    public class CustomerPhone : Tables.Pub_CustomerPhoneRel
+    {
+    }
+
+    public class CustomerAttachment
+    {
+        public long Attachment_Customer_Ref { get; set; }
+        public long Attachment_AttachmentType_Ref { get; set; }
+        public string Attachment_FileName { get; set; }
+    }
 }

@@ -50,6 +50,16 @@ namespace Solmedex.Services
             return JsonConvert.DeserializeObject<List<Edu_ClassRoom>>(await GetAsync("Base", new { classId }, token));
         }
 
+        public async Task<List<Pub_PhoneType>> SelectAllPhoneTypeAsync(string companyId)
+        {
+            return JsonConvert.DeserializeObject<List<Pub_PhoneType>>(await GetAsync("Base", new { companyId }, Settings.AccessToken));
+        }
+
+        public async Task<List<Pub_AttachmentType>> SelectAllAttachmentTypeAsync(string companyId, string kind)
+        {
+            return JsonConvert.DeserializeObject<List<Pub_AttachmentType>>(await GetAsync("Base", new { companyId, kind }, Settings.AccessToken));
+        }
+
         public async Task<string> UploadImage(MediaFile file, string token)
         {
             var content = new MultipartFormDataContent();

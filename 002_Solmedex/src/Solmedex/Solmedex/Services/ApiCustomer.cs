@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Solmedex.Model.Tables;
+using Solmedex.Model.Views;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -30,6 +31,37 @@ namespace Solmedex.Services
         public async Task<string> RefreshDeviceTokenAsync(Pub_NotificationDevice device, string token)
         {
             return ToText(await PostAsync("Customer", device, token));
+        }
+    
+
+        public async Task<string> UpdateCustomerPicAsync(string customerId, string fileName, string token)
+        {
+            return ToText(await PostAsync("Customer", new { customerId, fileName }, token));
+        }
+
+        public async Task<Pub_CustomerPhoneRel> SelectCustomerPhoneAsync(string customerPhoneRelId, string token)
+        {
+            return JsonConvert.DeserializeObject<Pub_CustomerPhoneRel>(await GetAsync("Customer", new { customerPhoneRelId }, token));
+        }
+
+        public async Task<string> SaveCustomerPhoneAsync(string customerId, CustomerPhone phone, string token)
+        {
+            return ToText(await PostAsync("Customer", new { customerId, phone }, token));
+        }
+
+        public async Task<Pub_EducationHistory> SelectEducationHistoryAsync(string educationHistoryId, string token)
+        {
+            return JsonConvert.DeserializeObject<Pub_EducationHistory>(await GetAsync("Customer", new { educationHistoryId }, token));
+        }
+
+        public async Task<string> SaveEducationHistoryAsync(Pub_EducationHistory history, string token)
+        {
+            return ToText(await PostAsync("Customer", history, token));
+        }
+
+        public async Task<string> SaveCustomerAttachmentAsync(CustomerAttachment attachment, string token)
+        {
+            return ToText(await PostAsync("Customer", attachment, token));
         }
     }
 }
