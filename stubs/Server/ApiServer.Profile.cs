@@ -39,13 +39,11 @@ namespace SolmedexServer
             app.MapGet("/api/Customer/SelectCustomerPhone", (string customerPhoneRelId, HttpContext context) =>
                 Mine("Pub_CustomerPhoneRel", "CustomerPhoneRel_ID", customerPhoneRelId, "CustomerPhoneRel_Customer_Ref", context));
             app.MapPost("/api/Customer/SaveCustomerPhone", (JsonObject body, HttpContext context) =>
-                string.IsNullOrWhiteSpace(body["phone"].S("CustomerPhoneRel_Phone")) ? Str("شماره را وارد نمایید")
-                    : Save("Pub_CustomerPhoneRel", "CustomerPhoneRel_ID", "CustomerPhoneRel_Customer_Ref", body["phone"], context));
+                Save("Pub_CustomerPhoneRel", "CustomerPhoneRel_ID", "CustomerPhoneRel_Customer_Ref", body["phone"], context));
             app.MapGet("/api/Customer/SelectEducationHistory", (string educationHistoryId, HttpContext context) =>
                 Mine("Pub_EducationHistory", "EducationHistory_ID", educationHistoryId, "EducationHistory_Customer_Ref", context));
             app.MapPost("/api/Customer/SaveEducationHistory", (JsonObject history, HttpContext context) =>
-                string.IsNullOrWhiteSpace(history.S("EducationHistory_Course")) ? Str("عنوان دوره را وارد نمایید")
-                    : Save("Pub_EducationHistory", "EducationHistory_ID", "EducationHistory_Customer_Ref", history, context));
+                Save("Pub_EducationHistory", "EducationHistory_ID", "EducationHistory_Customer_Ref", history, context));
             app.MapPost("/api/Customer/SaveCustomerAttachment", (JsonObject attachment, HttpContext context) =>
             {
                 var type = attachment.S("Attachment_AttachmentType_Ref");

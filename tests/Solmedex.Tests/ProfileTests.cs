@@ -75,6 +75,13 @@ namespace Solmedex.Tests
         }
 
         [Fact]
+        public void SavingAPhoneNotFoundAmongTheCallersIsRefused()
+        {
+            Assert.Contains("alert: پیام: رکورد یافت نشد", Run("open ManagePhones 7", "pick pickerPhoneType 0", "type entNumber 0912", "tap ذخیره"));
+            Assert.Single(Data["Pub_CustomerPhoneRel"]);
+        }
+
+        [Fact]
         public void AnAttachmentTypeIsTakenOnce()
         {
             Run("open PhotoUploader AttachmentList=[] For=student", "photo " + picture, "tap btnPick", "tap ارسال", "yes");
