@@ -81,6 +81,7 @@ namespace Solmedex.Host
             Helpers.Settings.Web_URL = url;
             _ = HttpWatch.InFlight;
             Launcher.Opened.Clear();
+            HttpDownloadManager.Finished.Clear();
             MessageToast.Shown.Clear();
             Screen.Results.Clear();
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Plugin.Badge.Abstractions;
+using Plugin.DownloadManager;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -79,6 +80,10 @@ namespace Solmedex.Host
             foreach (var opened in Take(Launcher.Opened))
             {
                 sb.AppendLine("opened: " + opened);
+            }
+            foreach (var file in Take(HttpDownloadManager.Finished))
+            {
+                sb.AppendLine("downloaded: " + file);
             }
             foreach (var result in Take(Results))
             {

@@ -15,7 +15,7 @@ namespace Solmedex.Student
             InitializeComponent();
             Children.Add(new FreeExamDtlPage(feId));
             Children.Add(new FreeExamScoresPage(feId));
-            On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
         }
 
         private void Handle_CurrentPageChanged(object sender, EventArgs e)

@@ -23,7 +23,7 @@ namespace Solmedex.Student
             Children.Add(new RegPayments(regID));
             Children.Add(new RegScores(regID));
             Children.Add(new RegAttend(regID));
-            On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
         }
         private void TabbedPage_CurrentPageChanged(object sender, EventArgs e)
         {

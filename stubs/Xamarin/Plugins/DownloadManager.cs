@@ -12,9 +12,12 @@ namespace Plugin.DownloadManager.Abstractions
     public enum DownloadFileStatus
     {
         INITIALIZED,
+        PENDING,
         RUNNING,
+        PAUSED,
         COMPLETED,
-        FAILED
+        FAILED,
+        CANCELED
     }
 
     public interface IDownloadFile : INotifyPropertyChanged
@@ -22,6 +25,8 @@ namespace Plugin.DownloadManager.Abstractions
         string Url { get; }
         DownloadFileStatus Status { get; }
         string DestinationPathName { get; }
+        float TotalBytesExpected { get; }
+        float TotalBytesWritten { get; }
     }
 
     public interface IDownloadManager
@@ -55,6 +60,16 @@ namespace Plugin.DownloadManager
 
         public string DestinationPathName { get; set; }
 
+        public float TotalBytesExpected { get; private set; }
+
+        public float TotalBytesWritten { get; private set; }
+
+        public void Written(int bytes)
+        {
+            TotalBytesExpected = TotalBytesWritten = bytes;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TotalBytesWritten)));
+        }
+
         public DownloadFileStatus Status
         {
             get
@@ -74,6 +89,8 @@ namespace Plugin.DownloadManager
 
     public class HttpDownloadManager : IDownloadManager
     {
+        public static List<string> Finished { get; } = new List<string>();
+
         private static readonly HttpClient client = new HttpClient();
         private readonly List<IDownloadFile> queue = new List<IDownloadFile>();
 
@@ -119,6 +136,11 @@ namespace Plugin.DownloadManager
                 var bytes = await client.GetByteArrayAsync(file.Url);
                 await File.WriteAllBytesAsync(path, bytes);
                 file.DestinationPathName = path;
+                file.Written(bytes.Length);
+                lock (Finished)
+                {
+                    Finished.Add(path);
+                }
                 file.Status = DownloadFileStatus.COMPLETED;
             }
             catch (Exception)

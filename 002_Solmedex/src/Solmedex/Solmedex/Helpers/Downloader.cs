@@ -7,16 +7,17 @@ namespace Solmedex.Helpers
     public class Downloader
     {
         public event EventHandler<DownloadEventArgs> OnFileDownloaded;
-        private readonly string url;
+
+        public IDownloadFile File { get; }
 
         public Downloader(string url)
         {
-            this.url = url;
+            File = CrossDownloadManager.Current.CreateDownloadFile(url);
         }
 
         public void StartDownloading(bool mobileNetworkAllowed)
         {
-            var file = CrossDownloadManager.Current.CreateDownloadFile(url);
+            var file = File;
             file.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName != nameof(IDownloadFile.Status))

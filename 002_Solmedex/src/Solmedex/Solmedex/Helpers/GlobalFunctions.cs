@@ -63,5 +63,20 @@ namespace Solmedex.Helpers
             var parts = PersianArabicNumberToEnglish(persianDate).Split('/');
             return persianCalendar.ToDateTime(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), 0, 0, 0, 0);
         }
+
+        public static string GetPassStatusText(int status)
+        {
+            return status == 1 ? "قبول" : status == 2 ? "مردود" : "نامشخص";
+        }
+
+        public static string GetPassStatusColor(int status)
+        {
+            return status == 1 ? "#4caf50" : status == 2 ? "#f44336" : "#9e9e9e";
+        }
+
+        public static string GetPassStatusFaIcon(int status)
+        {
+            return status == 1 ? "\uf00c" : status == 2 ? "\uf00d" : "\uf128";
+        }
     }
 }

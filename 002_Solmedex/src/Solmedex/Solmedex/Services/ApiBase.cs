@@ -50,6 +50,11 @@ namespace Solmedex.Services
             return JsonConvert.DeserializeObject<List<Edu_ClassRoom>>(await GetAsync("Base", new { classId }, token));
         }
 
+        public async Task<List<Edu_FreeExamSession>> SelectAllFreeExamSessionAsync(string freeExamId)
+        {
+            return JsonConvert.DeserializeObject<List<Edu_FreeExamSession>>(await GetAsync("Base", new { freeExamId }, Settings.AccessToken));
+        }
+
         public async Task<string> UploadImage(MediaFile file, string token)
         {
             var content = new MultipartFormDataContent();
@@ -71,11 +76,16 @@ namespace Solmedex.Services
 
         protected static async Task<string> PostAsync(string area, object body, string token, [CallerMemberName] string method = null)
         {
+            return await (await PostResponseAsync(area, body, token, method)).EnsureSuccessStatusCode().Content.ReadAsStringAsync();
+        }
+
+        protected static async Task<HttpResponseMessage> PostResponseAsync(string area, object body, string token, [CallerMemberName] string method = null)
+        {
             var request = new HttpRequestMessage(HttpMethod.Post, Url(area, method))
             {
                 Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json")
             };
-            return await SendAsync(request, token);
+            return await SendResponseAsync(request, token);
         }
 
         protected static string ToText(string json)
@@ -90,13 +100,18 @@ namespace Solmedex.Services
 
         private static async Task<string> SendAsync(HttpRequestMessage request, string token)
         {
+            var response = await SendResponseAsync(request, token);
+            response.EnsureSuccessStatusCode();
+            return await response.Content.ReadAsStringAsync();
+        }
+
+        private static async Task<HttpResponseMessage> SendResponseAsync(HttpRequestMessage request, string token)
+        {
             if (!string.IsNullOrEmpty(token))
             {
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             }
-            var response = await client.SendAsync(request);
-            response.EnsureSuccessStatusCode();
-            return await response.Content.ReadAsStringAsync();
+            return await client.SendAsync(request);
         }
     }
 }

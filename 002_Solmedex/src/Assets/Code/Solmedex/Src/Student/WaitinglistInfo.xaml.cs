@@ -28,7 +28,7 @@ namespace Solmedex.Student
             Children.Add(new WaitInfoPage(waitID));
             Children.Add(new WaitPaymentsPage(waitID));
 
-            On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
+            On<Xamarin.Forms.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
 
             if (goPayment)
             {

@@ -1,0 +1,70 @@
+using System;
+using System.Threading.Tasks;
+using Solmedex.Helpers;
+using Solmedex.Services;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Solmedex.Student
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ClassTimePage : ContentPage
+    {
+        private readonly string regId;
+        private readonly int kind;
+        private bool _firstAppearance = true;
+        public bool FooterIsVisible { get; private set; }
+
+        public ClassTimePage(string regId, int kind)
+        {
+            InitializeComponent();
+            this.regId = regId;
+            this.kind = kind;
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            if (_firstAppearance)
+            {
+                _firstAppearance = false;
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    await GetData();
+                }
+                else
+                {
+                    DependencyService.Get<IMessage>().ShortTime("اینترنت شما قطع است");
+                }
+            }
+        }
+
+        private async Task GetData()
+        {
+            try
+            {
+                DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
+                DependencyService.Get<ILodingPageService>().ShowLoadingPage();
+                var lst = await new ApiStudent().SelectClassTimesAsync(regId, kind.ToString(), Settings.AccessToken);
+                TimeListView.ItemsSource = lst;
+                FooterIsVisible = lst.Count == 0;
+                BindingContext = null;
+                BindingContext = this;
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                if (ex.Message.Contains("401"))
+                {
+                    await Navigation.PushAsync(new Login());
+                }
+                else
+                {
+                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                }
+            }
+        }
+    }
+}
