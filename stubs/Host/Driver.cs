@@ -293,7 +293,7 @@ namespace Solmedex.Host
             var type = typeof(App).Assembly.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName.EndsWith("." + name))
                 ?? throw new HostException("no class " + name);
             var properties = words.Skip(1).Where(w => Regex.IsMatch(w, @"^\w+=")).ToList();
-            var arguments = words.Skip(1).Except(properties).ToList();
+            var arguments = words.Skip(1).Where(w => !properties.Contains(w)).ToList();
             var show = type.GetMethod("Show");
             var navigation = Screen.Chain(false).Last().Navigation;
             var byShow = show != null && arguments.Count > 0 && show.GetParameters().Length == arguments.Count;
