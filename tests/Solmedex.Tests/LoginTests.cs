@@ -103,7 +103,7 @@ namespace Solmedex.Tests
         public void RolePageOpensItsMenuPagesAndLogsOut()
         {
             LogIn("1000000006");
-            Assert.Contains("menu of StudentMDPage: پیام ها | خروج", Run("menu پیام ها"));
+            Assert.Contains("menu of StudentMDPage: جلسات امروز | کلاس های آنلاین | لیست انتظار | آزمون های آزاد | پیام ها | خروج", Run("menu پیام ها"));
             Assert.Contains("tabs: *ارسالی | سطل زباله", Run("screen"));
             Assert.Contains("== Solmedex.MainPageDetail", Run("menu خروج", "yes"));
             Assert.Equal("", Helpers.Settings.AccessToken);
