@@ -1,4 +1,4 @@
-// Prints what the phone shows: the page, its elements and lists, the alert, toasts and opened addresses.
+// Prints what the phone shows: the page, its elements and lists, the alert, toasts, opened addresses and finished downloads.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Solmedex.Tests
@@ -45,14 +46,14 @@ namespace Solmedex.Tests
         }
 
         [Fact]
-        public void CreditPaymentRefusesNoAmountOpensGatewayAndCallerReloads()
+        public async Task CreditPaymentRefusesNoAmountOpensGatewayAndCallerReloads()
         {
             Run("menu لیست انتظار", "item WaitingListView 0 آیلتس", "tab پرداخت ها", "tap پرداخت");
             Assert.Contains("toast: مبلغ پرداخت را وارد نمایید", Run("tap پرداخت"));
             Assert.Contains("toast: مبلغ پرداخت را وارد نمایید", Run("type txtAmount 0", "tap پرداخت"));
             var gateway = Helpers.Settings.Web_URL + "/SStimul/Payment?kind=wait&id=1&amount=500000";
             Assert.Contains("opened: " + gateway, Run("type txtAmount ۵۰۰۰۰۰", "tap پرداخت"));
-            Assert.Contains("پرداخت انجام نشد", new HttpClient().GetStringAsync(gateway).Result);
+            Assert.Contains("پرداخت انجام نشد", await new HttpClient().GetStringAsync(gateway));
             Assert.Single(Data["Stu_Payment"]);
 
             ((JsonArray)Data["Stu_Payment"]).Add(new JsonObject { ["Payment_Kind"] = "wait", ["Payment_Ref"] = 1, ["Payment_Amount"] = 500000, ["Payment_IsPaid"] = true });
