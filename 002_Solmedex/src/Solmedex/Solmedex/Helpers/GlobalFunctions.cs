@@ -73,5 +73,20 @@ namespace Solmedex.Helpers
                 Math.Cos(latitude1 * Math.PI / 180) * Math.Cos(latitude2 * Math.PI / 180) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
             return earthRadius * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
         }
+
+        public static string GetPassStatusText(int status)
+        {
+            return status == 1 ? "قبول" : status == 2 ? "مردود" : "نامشخص";
+        }
+
+        public static string GetPassStatusColor(int status)
+        {
+            return status == 1 ? "#4caf50" : status == 2 ? "#f44336" : "#9e9e9e";
+        }
+
+        public static string GetPassStatusFaIcon(int status)
+        {
+            return status == 1 ? "\uf00c" : status == 2 ? "\uf00d" : "\uf128";
+        }
     }
 }

@@ -61,6 +61,11 @@ namespace Solmedex.Services
             return JsonConvert.DeserializeObject<List<Pub_AttachmentType>>(await GetAsync("Base", new { companyId, kind }, Settings.AccessToken));
         }
 
+        public async Task<List<Edu_FreeExamSession>> SelectAllFreeExamSessionAsync(string freeExamId)
+        {
+            return JsonConvert.DeserializeObject<List<Edu_FreeExamSession>>(await GetAsync("Base", new { freeExamId }, Settings.AccessToken));
+        }
+
         public async Task<string> UploadImage(MediaFile file, string token)
         {
             var content = new MultipartFormDataContent();
