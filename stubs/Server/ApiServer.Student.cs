@@ -10,6 +10,8 @@ namespace SolmedexServer
         {
             string Me(HttpContext c) => CustomerOfUser(db, Caller(c));
             bool MyReg(HttpContext c, string regId) => db.Row("Edu_Registration", "Registration_ID", regId)?.S("Registration_Customer_Ref") == Me(c);
+            IEnumerable<JsonNode> OfMyReg(HttpContext c, string table, string key, string regId) =>
+                MyReg(c, regId) ? db[table].Where(r => r.S(key) == regId) : Enumerable.Empty<JsonNode>();
             JsonNode MyDetail(HttpContext c, string detailId) =>
                 db["Edu_FreeExamDetail"].FirstOrDefault(d => d.S("FreeExamDtl_ID") == detailId && d.S("FreeExamDtl_Customer_Ref") == Me(c));
             IEnumerable<JsonNode> MyRegs(HttpContext c, string branchId) => db["Edu_Registration"].Where(r => r.S("Registration_Customer_Ref") == Me(c)
@@ -130,12 +132,9 @@ namespace SolmedexServer
             app.MapGet("/api/Student/SelectAllOnlineClass", (string branchId, HttpContext c) => MyRegs(c, branchId).Select(Reg));
             app.MapGet("/api/Student/GetRegistration", (string regId, HttpContext c) =>
                 MyReg(c, regId) ? Results.Json(Reg(db.Row("Edu_Registration", "Registration_ID", regId))) : Results.NotFound());
-            app.MapGet("/api/Student/SelectRegPayments", (string regId, HttpContext c) =>
-                db["Edu_Payment"].Where(p => p.S("Payment_Registration_Ref") == regId && MyReg(c, regId)));
-            app.MapGet("/api/Student/SelectRegScores", (string regId, HttpContext c) =>
-                db["Edu_Score"].Where(s => s.S("Score_Registration_Ref") == regId && MyReg(c, regId)));
-            app.MapGet("/api/Student/SelectRegAttendance", (string regId, HttpContext c) =>
-                db["Edu_Attend"].Where(a => a.S("Attend_Registration_Ref") == regId && MyReg(c, regId)));
+            app.MapGet("/api/Student/SelectRegPayments", (string regId, HttpContext c) => OfMyReg(c, "Edu_Payment", "Payment_Registration_Ref", regId));
+            app.MapGet("/api/Student/SelectRegScores", (string regId, HttpContext c) => OfMyReg(c, "Edu_Score", "Score_Registration_Ref", regId));
+            app.MapGet("/api/Student/SelectRegAttendance", (string regId, HttpContext c) => OfMyReg(c, "Edu_Attend", "Attend_Registration_Ref", regId));
 
             app.MapGet("/SStimul/Payment", (string kind, string id, long amount) => Results.Content(
                 "<html dir=\"rtl\"><body><h1>پرداخت انجام نشد</h1><p>" + amount + "</p></body></html>", "text/html; charset=utf-8"));

@@ -59,16 +59,18 @@ namespace SolmedexServer
                 return db["Edu_Term"].Where(t => departmentId == "0" ? departments.Contains(t.S("Term_Department_Ref")) : t.S("Term_Department_Ref") == departmentId);
             });
             app.MapGet("/api/Teacher/SelectAllClasses", (string customerId, string departmentId, string termId, string branchId, string status) =>
-                Classes(customerId, departmentId, termId, branchId).Where(c => c.S("Class_Status") == status).Select(c =>
+            {
+                var name = CustomerName(db, customerId).Split(' ', 2);
+                return Classes(customerId, departmentId, termId, branchId).Where(c => c.S("Class_Status") == status).Select(c =>
                 {
-                    var name = CustomerName(db, customerId).Split(' ', 2);
                     var row = ClassOut(c);
                     row["Class_Semester_Date_Shamsi"] = DateTime.Parse(c.S("Class_BeginDate")).ToString("yyyy/MM/dd", new CultureInfo("fa-IR"));
                     row["Teacher_Name"] = name[0];
                     row["Teacher_Family"] = name.Length > 1 ? name[1] : "";
                     row["_By_Num_Student"] = db["Edu_Registration"].Count(r => r.S("Registration_Class_Ref") == c.S("Class_ID"));
                     return row;
-                }));
+                });
+            });
             app.MapGet("/api/Teacher/SelectAllOnlineClass", (string customerId, string departmentId, string termId, string branchId) =>
                 Classes(customerId, departmentId, termId, branchId).Where(c => db["Edu_ClassRoom"].Any(r => r.S("ClassRoom_Class_Ref") == c.S("Class_ID"))).Select(ClassOut));
             app.MapGet("/api/Teacher/SelectClassStudents", (string classId) =>

@@ -17,23 +17,22 @@ namespace Solmedex.Helpers
 
         public void StartDownloading(bool mobileNetworkAllowed)
         {
-            var file = File;
-            file.PropertyChanged += (sender, e) =>
+            File.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName != nameof(IDownloadFile.Status))
                 {
                     return;
                 }
-                if (file.Status == DownloadFileStatus.COMPLETED)
+                if (File.Status == DownloadFileStatus.COMPLETED)
                 {
                     OnFileDownloaded?.Invoke(this, new DownloadEventArgs(true));
                 }
-                else if (file.Status == DownloadFileStatus.FAILED)
+                else if (File.Status == DownloadFileStatus.FAILED)
                 {
                     OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false));
                 }
             };
-            CrossDownloadManager.Current.Start(file, mobileNetworkAllowed);
+            CrossDownloadManager.Current.Start(File, mobileNetworkAllowed);
         }
     }
 }
