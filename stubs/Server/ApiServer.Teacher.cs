@@ -98,7 +98,7 @@ namespace SolmedexServer
                 var customerId = CustomerOfUser(db, Caller(context));
                 var today = DateTime.Today.ToString("yyyy-MM-dd");
                 var last = db["App_Attendance"].Where(a => a.S("Attendance_Customer_Ref") == customerId && a.S("Attendance_Branch_Ref") == body.S("Attendance_Branch_Ref")
-                    && a.S("Attendance_Date").StartsWith(today)).OrderBy(a => a.S("Attendance_Date")).LastOrDefault();
+                    && a.S("Attendance_Date").StartsWith(today)).OrderBy(a => a.L("Attendance_ID")).LastOrDefault();
                 if (body.L("Attendance_Kind") == 0 && last?.L("Attendance_Kind") == 0)
                 {
                     return Refuse("ورود شما قبلا ثبت شده است");

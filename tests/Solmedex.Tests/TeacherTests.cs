@@ -84,8 +84,10 @@ namespace Solmedex.Tests
             Assert.DoesNotContain("btnCheckin: ثبت ورود (disabled)", screen);
             Assert.Contains("alert: خطا: ابتدا ورود خود را ثبت نمایید", Run("tap ثبت خروج", "yes"));
             Assert.Contains("alert: پیام: ورود شما با موفقیت ثبت شد", Run("yes", "tap btnCheckin", "yes"));
+            Assert.Contains("alert: خطا: ورود شما قبلا ثبت شده است", Run("yes", "tap btnCheckin", "yes"));
+            Assert.Contains("alert: پیام: خروج شما با موفقیت ثبت شد", Run("yes", "tap ثبت خروج", "yes"));
             Assert.Contains("btnCheckin: ثبت ورود (disabled)", Run("yes", "gps 35.72 51.4"));
-            Assert.Contains("AttendListView: 3 items", Run("tab سوابق ورود و خروج"));
+            Assert.Contains("AttendListView: 4 items", Run("tab سوابق ورود و خروج"));
             Assert.Contains("AttendListView: 0 items", Run("tap entDate", "item lstDay 0", "tap تایید"));
         }
 
