@@ -99,7 +99,7 @@ namespace Solmedex
                     cID, Helpers.Settings.AccessToken, "1");
                 pickerBranch.ItemsSource = brnaches;
                 ApiBase ser = new ApiBase();
-                string uu = await ser.GetCompanyMoneyUnitAsync(Helpers.Settings.Company_ID);
+                string uu = await ser.GetCompanyMoneyUnitAsync(cID.ToString());
                 Helpers.Settings.MoneyUnit = uu;
                 Helpers.Settings.MoneyUnitText = uu == "0" ? "ریال" : "تومان";
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
@@ -135,7 +135,7 @@ namespace Solmedex
                     cID, Helpers.Settings.AccessToken, "2");
                 pickerBranch.ItemsSource = brnaches;
                 ApiBase ser = new ApiBase();
-                string uu = await ser.GetCompanyMoneyUnitAsync(Helpers.Settings.Company_ID);
+                string uu = await ser.GetCompanyMoneyUnitAsync(cID.ToString());
                 Helpers.Settings.MoneyUnit = uu;
                 Helpers.Settings.MoneyUnitText = uu == "0" ? "ریال" : "تومان";
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
@@ -181,7 +181,7 @@ namespace Solmedex
                         pickerBranch.ItemsSource = brnaches;
                     }
                     ApiBase ser = new ApiBase();
-                    string uu = await ser.GetCompanyMoneyUnitAsync(Helpers.Settings.Company_ID);
+                    string uu = await ser.GetCompanyMoneyUnitAsync(cID.ToString());
                     Helpers.Settings.MoneyUnit = uu;
                     Helpers.Settings.MoneyUnitText = uu == "0" ? "ریال" : "تومان";
                 }

@@ -1,3 +1,4 @@
+using Plugin.Settings;
 using Solmedex.Services;
 using Xamarin.Essentials;
 using Xunit;
@@ -80,8 +81,11 @@ namespace Solmedex.Tests
         public void SelectBranchChoosesRoleAndBranchAndLogsOut()
         {
             LogIn("1000000003");
+            Assert.Equal("", CrossSettings.Current.GetValueOrDefault("Password", ""));
+            Assert.Equal("تومان", Helpers.Settings.MoneyUnitText);
             Assert.Contains("alert: خطا: مرکز یا شعبه انتخاب نشده است", Run("tap ادامه"));
             Assert.Contains("{0: شعبه مرکزی}", Run("yes", "tap btnTeacher"));
+            Assert.Equal("تومان", Helpers.Settings.MoneyUnitText);
             Assert.Contains("menu of TeacherMDPage", Run("pick pickerBranch 0", "tap ادامه"));
             Assert.Equal("11", Helpers.Settings.Branch_ID);
             Assert.Equal("2", Helpers.Settings.RoleKind);

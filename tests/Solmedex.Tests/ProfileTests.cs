@@ -67,10 +67,13 @@ namespace Solmedex.Tests
         public void EmptyFieldsAreRefused()
         {
             Assert.Contains("alert: خطا: تصویری انتخاب نشده است", Run("open AvatarUploader", "tap ارسال"));
-            Assert.Contains("alert: خطا: شماره را وارد نمایید", Run("yes", "back", "open ManagePhones 0", "pick pickerPhoneType 0", "tap ذخیره"));
-            Assert.Contains("alert: خطا: عنوان دوره را وارد نمایید", Run("yes", "back", "open ManageEduHistory 0", "tap ذخیره"));
+            Assert.Contains("result: null", Run("yes", "tap انصراف"));
+            Assert.Contains("alert: خطا: شماره را وارد نمایید", Run("open ManagePhones 0", "pick pickerPhoneType 0", "tap ذخیره"));
+            Assert.Contains("result: false", Run("yes", "tap انصراف"));
+            Assert.Contains("alert: خطا: عنوان دوره را وارد نمایید", Run("open ManageEduHistory 0", "tap ذخیره"));
             Assert.Contains("alert: خطا: نوع ضمیمه را انتخاب نمایید", Run("yes", "back", "open PhotoUploader AttachmentList=[] For=student",
                 "photo " + picture, "tap btnPick", "pick pickerAttachType -1", "tap ارسال"));
+            Assert.Contains("result: false", Run("yes", "tap انصراف"));
             Assert.Single(Data["Pub_CustomerPhoneRel"]);
         }
 

@@ -36,6 +36,7 @@ namespace Solmedex.Tests
             Run("item PaymentsListView 1 Frame", "tap تایید", "yes");
             Assert.Equal(1, payment.L("PersonelPayments_TeacherConfirmed"));
             Assert.Contains("| تایید شده", Run("yes", "back"));
+            Assert.Contains("result: null", Run("open GetDescPopup", "tap انصراف"));
         }
 
         [Fact]
@@ -73,6 +74,8 @@ namespace Solmedex.Tests
             Assert.Contains(Data["Edu_TeacherTimeDtl"], d => d.L("TeacherTimeDtl_TeacherTime_Ref") == 2 && d.L("TeacherTimeDtl_Day") == 3);
             Run("open NewTimeDetailPage Edu_TeacherTimeDtl{\"TeacherTimeDtl_ID\":1,\"TeacherTimeDtl_Day\":1} 1", "type entBeginTime 08:00", "type entEndTime 13:00", "tap ثبت", "yes");
             Assert.Equal("13:00", Data["Edu_TeacherTimeDtl"].First().S("TeacherTimeDtl_EndTime"));
+            Assert.Contains("result: false", Run("open NewTimeDetailPage null 2", "tap انصراف"));
+            Assert.Contains("result: null", Run("open NewTimePage null", "tap انصراف"));
         }
 
         [Fact]
@@ -88,6 +91,7 @@ namespace Solmedex.Tests
             Assert.Contains("alert: پیام: خروج شما با موفقیت ثبت شد", Run("yes", "tap ثبت خروج", "yes"));
             Assert.Contains("btnCheckin: ثبت ورود (disabled)", Run("yes", "gps 35.72 51.4"));
             Assert.Contains("AttendListView: 4 items", Run("tab سوابق ورود و خروج"));
+            Assert.False(Plugin.Geolocator.CrossGeolocator.Current.IsListening);
             Assert.Contains("AttendListView: 0 items", Run("tap entDate", "item lstDay 0", "tap تایید"));
         }
 
@@ -107,6 +111,10 @@ namespace Solmedex.Tests
             Assert.Contains("result: true", Run("open FeedbackPhotoUploader HwStudent_ID=3", "photo " + picture, "tap انتخاب عکس", "type entDesc خوب", "tap ارسال", "yes"));
             Assert.Equal(3, Data["Edu_HomeWorkStudentFile"].Single().L("HomeWorkStudentFile_HomeWorkStudent_Ref"));
             Assert.Equal("خوب", Data["Edu_HomeWorkFeedback"].Single().S("HomeWorkFeedback_Desc"));
+
+            Assert.Contains("result: false", Run("open HomeworkFilePhotoUploader", "back"));
+            Assert.Contains("result: false", Run("open HomeworkPhotoUploader", "tap انصراف"));
+            Assert.Contains("result: false", Run("open FeedbackPhotoUploader", "tap انصراف"));
         }
 
         [Fact]

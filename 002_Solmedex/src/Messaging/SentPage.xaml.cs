@@ -54,17 +54,21 @@ namespace Solmedex.Messaging
                         {
                             DependencyService.Get<ILodingPageService>().ShowLoadingPage();
                             this.IsBusy = true;
+                            try
+                            {
+                                // load the next page
+                                int pageNumber = Items.Count / PageSize;
+                                pageNumber++;
 
-                            // load the next page
-                            int pageNumber = Items.Count / PageSize;
-                            pageNumber++;
+                                var items = await s.SelectUserMessagesAsync(pageNumber.ToString(), PageSize.ToString(), Settings.User_ID, "2", Settings.Company_ID, "0", Settings.AccessToken);
+                                return items.Where(i => !Items.Any(m => m.Message_UserID == i.Message_UserID));
+                            }
+                            finally
+                            {
+                                this.IsBusy = false;
 
-                            var items = await s.SelectUserMessagesAsync(pageNumber.ToString(), PageSize.ToString(), Settings.User_ID, "2", Settings.Company_ID, "0", Settings.AccessToken);
-
-                            this.IsBusy = false;
-
-                            DependencyService.Get<ILodingPageService>().HideLoadingPage();
-                            return items;
+                                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                            }
                         },
                         OnCanLoadMore = () =>
                         {

@@ -62,8 +62,8 @@ namespace Solmedex.Student
                         lblRegistration_Canceled.Text = regModel.Registration_Canceled ? "انصراف دادید" : "خیر";
                         lblRegistration_CancelDate.Text = regModel.Registration_CancelDate.HasValue ? GlobalFunctions.PersianDate(regModel.Registration_CancelDate.Value) : "";
                         lblRegistration_CancelDesc.Text = regModel.Registration_CancelDesc;
+                        tblInfo.IsVisible = true;
                     }
-                    tblInfo.IsVisible = true;
                 }
                 else
                 {

@@ -117,6 +117,7 @@ namespace Solmedex.Views
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
+            _tcs?.TrySetResult(null);
         }
         public async Task<string> Show()
         {

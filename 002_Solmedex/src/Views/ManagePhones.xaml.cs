@@ -152,6 +152,7 @@ namespace Solmedex.Views
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync(true); // pop page
+            _tcs?.TrySetResult(false);
         }
 
         public async Task<bool> Show()

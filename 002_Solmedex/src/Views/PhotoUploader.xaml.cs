@@ -221,6 +221,11 @@ namespace Solmedex.Views
                         await DisplayAlert("پیام", res, "تایید");
                     }
                 }
+                else
+                {
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                    await DisplayAlert("پیام", "متاسفانه فایل ارسال نشد", "تایید");
+                }
             }
             catch (Exception ex)
             {
@@ -239,6 +244,7 @@ namespace Solmedex.Views
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync(true); // pop page
+            _tcs?.TrySetResult(false);
         }
 
         public async Task<bool> Show()

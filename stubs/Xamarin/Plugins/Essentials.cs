@@ -1,4 +1,4 @@
-// Stands in for Xamarin.Essentials (Connectivity, Launcher).
+// Stands in for Xamarin.Essentials (Connectivity, Launcher, and SecureStorage kept in memory in place of the device keystore).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -33,6 +33,28 @@ namespace Xamarin.Essentials
             lock (Opened)
             {
                 Opened.Add(uri);
+            }
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class SecureStorage
+    {
+        private static readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+        public static Task<string> GetAsync(string key)
+        {
+            lock (values)
+            {
+                return Task.FromResult(values.TryGetValue(key, out var value) ? value : null);
+            }
+        }
+
+        public static Task SetAsync(string key, string value)
+        {
+            lock (values)
+            {
+                values[key] = value;
             }
             return Task.CompletedTask;
         }

@@ -51,6 +51,12 @@ namespace Plugin.Geolocator
             return Task.FromResult(true);
         }
 
+        public Task<bool> StopListeningAsync()
+        {
+            IsListening = false;
+            return Task.FromResult(true);
+        }
+
         public void SetPosition(double latitude, double longitude)
         {
             position = new Position { Latitude = latitude, Longitude = longitude };

@@ -39,7 +39,7 @@ namespace Solmedex
                 if (result)
                 {
                     System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-                    System.Diagnostics.Process.GetCurrentProcess().Close();
+                    System.Diagnostics.Process.GetCurrentProcess().Kill();
                 }
 
             }

@@ -131,6 +131,11 @@ namespace Solmedex.Views
                     }
 
                 }
+                else
+                {
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                    await DisplayAlert("پیام", "متاسفانه فایل ارسال نشد", "تایید");
+                }
             }
             catch (Exception ex)
             {
@@ -151,6 +156,7 @@ namespace Solmedex.Views
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync();
+            _tcs?.TrySetResult(false);
         }
         public async Task<bool> Show()
         {

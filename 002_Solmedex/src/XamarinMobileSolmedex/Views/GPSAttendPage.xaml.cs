@@ -20,8 +20,6 @@ namespace Solmedex.Views
         public GPSAttendPage()
         {
             InitializeComponent();
-
-            InitializeLocation();
         }
 
         protected override void OnAppearing()
@@ -29,6 +27,15 @@ namespace Solmedex.Views
             btnCheckin.IsEnabled = false;
             btnCheckin.TextColor = Color.White;
             base.OnAppearing();
+
+            InitializeLocation();
+        }
+
+        protected override async void OnDisappearing()
+        {
+            base.OnDisappearing();
+            CrossGeolocator.Current.PositionChanged -= Current_PositionChanged;
+            await CrossGeolocator.Current.StopListeningAsync();
         }
         private async void InitializeLocation()
         {
@@ -52,7 +59,11 @@ namespace Solmedex.Views
             {
                 branch = await new ApiBase().SelectBranchAsync(Settings.Branch_ID);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                DependencyService.Get<IMessage>().ShortTime("متاسفانه خطایی رخ داده است" + ex.Message);
+                return;
+            }
 
             CrossGeolocator.Current.PositionChanged += Current_PositionChanged;
             if (!CrossGeolocator.Current.IsListening)

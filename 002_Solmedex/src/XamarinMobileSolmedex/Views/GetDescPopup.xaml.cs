@@ -64,6 +64,7 @@ namespace Solmedex.Views
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync(true);
+            _tcs?.TrySetResult(null);
         }
     }
 }

@@ -1,6 +1,7 @@
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using System;
+using Xamarin.Essentials;
 
 namespace Solmedex.Helpers
 {
@@ -31,11 +32,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("Password", "", null);
+                return SecureStorage.GetAsync("Password").Result ?? "";
             }
             set
             {
-                AppSettings.AddOrUpdateValue("Password", value, null);
+                SecureStorage.SetAsync("Password", value).Wait();
             }
         }
 

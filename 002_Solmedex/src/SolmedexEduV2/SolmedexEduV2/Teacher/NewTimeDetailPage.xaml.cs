@@ -165,6 +165,7 @@ namespace Solmedex.Teacher
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync(true);
+            _tcs?.TrySetResult(false);
         }
 
         public async Task<bool> Show(Edu_TeacherTimeDtl detail, long timeId)

@@ -220,6 +220,7 @@ namespace Solmedex.Teacher
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync(true);
+            _tcs?.TrySetResult(null);
         }
 
         public async Task<Dictionary<bool, long>> Show(Edu_TeacherTime teacherTime)

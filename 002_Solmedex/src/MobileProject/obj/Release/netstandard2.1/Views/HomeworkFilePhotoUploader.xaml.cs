@@ -161,6 +161,11 @@ namespace Solmedex.Views {
         {
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
         }
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            _tcs?.TrySetResult(false);
+        }
         public async System.Threading.Tasks.Task<bool> Show()
         {
             _tcs = new System.Threading.Tasks.TaskCompletionSource<bool>();
