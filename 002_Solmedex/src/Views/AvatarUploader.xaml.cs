@@ -28,6 +28,7 @@ namespace Solmedex.Views
                 await DisplayAlert("خطا", "انتخاب عکس در دسترس نمی باشد", "تایید");
                 return;
             }
+            _mediafile?.Dispose();
             _mediafile = await CrossMedia.Current.PickPhotoAsync();
             if (_mediafile == null)
             {
@@ -55,6 +56,7 @@ namespace Solmedex.Views
                 AllowCropping = true,
             });
 
+            _mediafile?.Dispose();
             _mediafile = file;
             if (_mediafile == null)
             {

@@ -136,6 +136,7 @@ namespace Solmedex.Views
                 await DisplayAlert("خطا", "انتخاب عکس در دسترس نمی باشد", "تایید");
                 return;
             }
+            _mediafile?.Dispose();
             _mediafile = await CrossMedia.Current.PickPhotoAsync();
 
             if (_mediafile == null)
@@ -157,6 +158,7 @@ namespace Solmedex.Views
                 return;
             }
 
+            _mediafile?.Dispose();
             _mediafile = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
             {
                 Directory = "files",

@@ -30,7 +30,7 @@ namespace Plugin.Media.Abstractions
         public bool? AllowCropping { get; set; }
     }
 
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         public MediaFile(string path)
         {
@@ -42,6 +42,10 @@ namespace Plugin.Media.Abstractions
         public Stream GetStream()
         {
             return File.OpenRead(Path);
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

@@ -42,6 +42,7 @@ namespace Solmedex.Views
                 return;
             }
 
+            _mediafile?.Dispose();
             _mediafile = await CrossMedia.Current.PickPhotoAsync();
 
             if (_mediafile == null)
@@ -68,6 +69,7 @@ namespace Solmedex.Views
                 return;
             }
 
+            _mediafile?.Dispose();
             _mediafile = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
             {
                 Directory = "files",

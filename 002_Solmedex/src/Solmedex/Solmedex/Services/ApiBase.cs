@@ -70,7 +70,7 @@ namespace Solmedex.Services
         {
             var content = new MultipartFormDataContent();
             content.Add(new StreamContent(file.GetStream()), "file", Path.GetFileName(file.Path));
-            var request = new HttpRequestMessage(HttpMethod.Post, Url("Base", "UploadImageAsync")) { Content = content };
+            using var request = new HttpRequestMessage(HttpMethod.Post, Url("Base", "UploadImageAsync")) { Content = content };
             return ToText(await SendAsync(request, token));
         }
 
@@ -102,7 +102,7 @@ namespace Solmedex.Services
 
         protected static string ToText(string json)
         {
-            return json.Replace("\\", "").Trim('"');
+            return json.StartsWith("\"") ? JsonConvert.DeserializeObject<string>(json) : json;
         }
 
         private static string Url(string area, string method)

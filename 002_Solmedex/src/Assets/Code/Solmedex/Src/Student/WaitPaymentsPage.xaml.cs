@@ -62,10 +62,8 @@ namespace Solmedex.Student
             };
         }
 
-        public WaitPaymentsPage(string waitID)
+        public WaitPaymentsPage(string waitID) : this()
         {
-            InitializeComponent();
-
             this.waitID = waitID;
 
             MessagingCenter.Subscribe<CreditPaymentPage>(this, "RefreshWaitPayment", sender =>

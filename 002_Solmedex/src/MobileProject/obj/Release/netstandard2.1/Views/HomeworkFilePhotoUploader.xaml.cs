@@ -46,6 +46,7 @@ namespace Solmedex.Views {
                 return;
             }
 
+            _mediafile?.Dispose();
             _mediafile = await Plugin.Media.CrossMedia.Current.PickPhotoAsync();
 
             if (_mediafile == null)
@@ -63,6 +64,7 @@ namespace Solmedex.Views {
                 return;
             }
 
+            _mediafile?.Dispose();
             _mediafile = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions
             {
                 Directory = "files",

@@ -43,6 +43,7 @@ namespace Solmedex.Views {
                 return;
             }
 
+             _mediafile?.Dispose();
              _mediafile = await Plugin.Media.CrossMedia.Current.PickPhotoAsync();
           
             if (_mediafile == null)
@@ -60,6 +61,7 @@ namespace Solmedex.Views {
                 return;
             }
 
+           _mediafile?.Dispose();
            _mediafile = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions
             {
                 Directory = "files",
