@@ -20,11 +20,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("Username", "", null);
+                return AppSettings.GetValueOrDefault("Username", "");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("Username", value, null);
+                AppSettings.AddOrUpdateValue("Username", value);
             }
         }
 
@@ -45,11 +45,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("AccessToken", "", null);
+                return AppSettings.GetValueOrDefault("AccessToken", "");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("AccessToken", value, null);
+                AppSettings.AddOrUpdateValue("AccessToken", value);
             }
         }
 
@@ -59,11 +59,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("Roles", "", null);
+                return AppSettings.GetValueOrDefault("Roles", "");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("Roles", value, null);
+                AppSettings.AddOrUpdateValue("Roles", value);
             }
         }
 
@@ -72,11 +72,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("User_ID", "", null);
+                return AppSettings.GetValueOrDefault("User_ID", "");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("User_ID", value, null);
+                AppSettings.AddOrUpdateValue("User_ID", value);
             }
         }
 
@@ -84,11 +84,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("Customer_ID", "0", null);
+                return AppSettings.GetValueOrDefault("Customer_ID", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("Customer_ID", value, null);
+                AppSettings.AddOrUpdateValue("Customer_ID", value);
             }
         }
 
@@ -96,11 +96,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("Company_ID", "0", null);
+                return AppSettings.GetValueOrDefault("Company_ID", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("Company_ID", value, null);
+                AppSettings.AddOrUpdateValue("Company_ID", value);
             }
         }
 
@@ -108,11 +108,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("Branch_ID", "0", null);
+                return AppSettings.GetValueOrDefault("Branch_ID", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("Branch_ID", value, null);
+                AppSettings.AddOrUpdateValue("Branch_ID", value);
             }
         }
 
@@ -120,11 +120,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("AccessTokenExpiration", DateTime.UtcNow, null);
+                return AppSettings.GetValueOrDefault("AccessTokenExpiration", DateTime.UtcNow);
             }
             set
             {
-                AppSettings.AddOrUpdateValue("AccessTokenExpiration", value, null);
+                AppSettings.AddOrUpdateValue("AccessTokenExpiration", value);
             }
         }
 
@@ -132,11 +132,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("API_URL", "", null);
+                return AppSettings.GetValueOrDefault("API_URL", "");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("API_URL", value, null);
+                AppSettings.AddOrUpdateValue("API_URL", value);
             }
         }
 
@@ -144,11 +144,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("Web_URL", "", null);
+                return AppSettings.GetValueOrDefault("Web_URL", "");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("Web_URL", value, null);
+                AppSettings.AddOrUpdateValue("Web_URL", value);
             }
         }
 
@@ -156,11 +156,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("MoneyUnit", "0", null);
+                return AppSettings.GetValueOrDefault("MoneyUnit", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("MoneyUnit", value, null);
+                AppSettings.AddOrUpdateValue("MoneyUnit", value);
             }
         }
 
@@ -168,11 +168,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("MoneyUnitText", "ریال", null);
+                return AppSettings.GetValueOrDefault("MoneyUnitText", "ریال");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("MoneyUnitText", value, null);
+                AppSettings.AddOrUpdateValue("MoneyUnitText", value);
             }
         }
 
@@ -180,11 +180,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("RoleKind", "0", null);
+                return AppSettings.GetValueOrDefault("RoleKind", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("RoleKind", value, null);
+                AppSettings.AddOrUpdateValue("RoleKind", value);
             }
         }
 
@@ -192,11 +192,11 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("LastMessageID", "0", null);
+                return AppSettings.GetValueOrDefault("LastMessageID", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("LastMessageID", value, null);
+                AppSettings.AddOrUpdateValue("LastMessageID", value);
             }
         }
 
@@ -204,33 +204,33 @@ namespace Solmedex.Helpers
         {
             get
             {
-                return AppSettings.GetValueOrDefault("CanSwitch", "0", null);
+                return AppSettings.GetValueOrDefault("CanSwitch", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("CanSwitch", value, null);
+                AppSettings.AddOrUpdateValue("CanSwitch", value);
             }
         }
         public static string ShowType
         {
             get
             {
-                return AppSettings.GetValueOrDefault("ShowType", "0", null);
+                return AppSettings.GetValueOrDefault("ShowType", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("ShowType", value, null);
+                AppSettings.AddOrUpdateValue("ShowType", value);
             }
         }
         public static string CanEditProfile
         {
             get
             {
-                return AppSettings.GetValueOrDefault("CanEditProfile", "0", null);
+                return AppSettings.GetValueOrDefault("CanEditProfile", "0");
             }
             set
             {
-                AppSettings.AddOrUpdateValue("CanEditProfile", value, null);
+                AppSettings.AddOrUpdateValue("CanEditProfile", value);
             }
         }
 

@@ -72,7 +72,7 @@ namespace Solmedex.Student
                 {
                     GetWaitinglist(waitID).ConfigureAwait(true);
                 }
-            }, null);
+            });
         }
 
         #endregion
@@ -104,7 +104,7 @@ namespace Solmedex.Student
 
         #region Method
 
-        private async System.Threading.Tasks.Task GetWaitinglist(string wID)
+        private async Task GetWaitinglist(string wID)
         {
             try
             {
