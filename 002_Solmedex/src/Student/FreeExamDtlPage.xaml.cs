@@ -30,9 +30,9 @@ namespace Solmedex.Student
             {
                 if (e.Item == null)
                     return;
-                var l = sender as ListView;
-                if (l != null)
-                    l.SelectedItem = null;
+                var view = sender as ListView;
+                if (view != null)
+                    view.SelectedItem = null;
             };
         }
 

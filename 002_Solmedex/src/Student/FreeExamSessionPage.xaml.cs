@@ -47,10 +47,10 @@ namespace Solmedex.Student
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
                 ApiBase api = new ApiBase();
-                var apiExams = await api.SelectAllFreeExamSessionAsync(
+                var sessions = await api.SelectAllFreeExamSessionAsync(
                     _freeExam.FreeExam_ID.ToString());
-                SessionListView.ItemsSource = apiExams;
-                FooterIsVisible = (apiExams.Count == 0);
+                SessionListView.ItemsSource = sessions;
+                FooterIsVisible = (sessions.Count == 0);
                 BindingContext = null;
                 BindingContext = this;
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();

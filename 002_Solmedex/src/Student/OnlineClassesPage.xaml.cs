@@ -78,9 +78,9 @@ namespace Solmedex.Student
         {
             var lblRegistrationID = (sender as Frame).FindByName<Label>("lblRegistrationID");
             var reg = lblRegistrationID.BindingContext as RegistrationStudent;
-            var RegID = reg.Registration_Class_Ref.ToString();
+            var classId = reg.Registration_Class_Ref.ToString();
             
-            await this.Navigation.PushAsync(new ClassRoomsPage(RegID));
+            await this.Navigation.PushAsync(new ClassRoomsPage(classId));
         }
         private async void Handle_ItemTapped(object sender, ItemTappedEventArgs e)
         {
@@ -90,8 +90,8 @@ namespace Solmedex.Student
         }
         private async void MaterialButton_ClickedAsync(object sender, EventArgs e)
         {
-            var lbl = (sender as XF.Material.Forms.UI.MaterialButton);
-            var reg = lbl.BindingContext as RegistrationStudent;
+            var button = (sender as XF.Material.Forms.UI.MaterialButton);
+            var reg = button.BindingContext as RegistrationStudent;
             await this.Navigation.PushAsync(new ClassRoomsPage(reg.Class_ID.ToString()));
         }
     }

@@ -54,7 +54,7 @@ namespace Solmedex.Student
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
 
                 ApiStudent Service = new ApiStudent();
-                List<Solmedex.Model.Views.Attendance> attns = await Service.SelectRegAttendanceAsync(this.RegID, Settings.AccessToken);
+                List<Attendance> attns = await Service.SelectRegAttendanceAsync(this.RegID, Settings.AccessToken);
                 AttendListView.ItemsSource = attns;
                 
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();

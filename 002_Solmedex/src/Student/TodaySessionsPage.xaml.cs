@@ -133,13 +133,13 @@ namespace Solmedex.Student
 
                 if (responseMessage.IsSuccessStatusCode)
                 {
-                    ClassSessionStudents sessi = MySessionList.FirstOrDefault(x => x.ClassSessions_ID == session.ClassSessions_ID);
+                    ClassSessionStudents existing = MySessionList.FirstOrDefault(x => x.ClassSessions_ID == session.ClassSessions_ID);
 
-                    if (sessi != null)
+                    if (existing != null)
                     {
                         session.ClassSessions_StudentConfirmed = result;
 
-                        var index = MySessionList.IndexOf(sessi);
+                        var index = MySessionList.IndexOf(existing);
 
                         MySessionList[index] = session;
                     }
