@@ -76,14 +76,14 @@ namespace Solmedex.Views
             {
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                Services.ApiBase srv = new Services.ApiBase();
-                var fileName = await srv.UploadImage(_mediafile, Helpers.Settings.AccessToken);
+                Services.ApiBase apiBase = new Services.ApiBase();
+                var fileName = await apiBase.UploadImage(_mediafile, Helpers.Settings.AccessToken);
                 if (!string.IsNullOrEmpty(fileName))
                 {
-                    Services.ApiCustomer apic = new Services.ApiCustomer();
-                    var r = await apic.UpdateCustomerPicAsync(Helpers.Settings.Customer_ID, fileName, Helpers.Settings.AccessToken);
+                    Services.ApiCustomer apiCustomer = new Services.ApiCustomer();
+                    var result = await apiCustomer.UpdateCustomerPicAsync(Helpers.Settings.Customer_ID, fileName, Helpers.Settings.AccessToken);
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
-                    if (r == "1")
+                    if (result == "1")
                     {
                         DependencyService.Get<ILodingPageService>().HideLoadingPage();
                         await DisplayAlert("پیام", "فایل با موفقیت ثبت شد", "تایید");
@@ -94,7 +94,7 @@ namespace Solmedex.Views
                     else
                     {
                         DependencyService.Get<ILodingPageService>().HideLoadingPage();
-                        await DisplayAlert("پیام", r, "تایید");
+                        await DisplayAlert("پیام", result, "تایید");
                         return;
                     }
                 }

@@ -235,7 +235,6 @@ namespace Solmedex.Views
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
 
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                ApiUsers api = new ApiUsers();
                 ApiCustomer cusapi = new ApiCustomer();
                 App_Attendance attend = new App_Attendance()
                 {
@@ -284,7 +283,6 @@ namespace Solmedex.Views
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
 
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                ApiUsers api = new ApiUsers();
                 ApiCustomer cusapi = new ApiCustomer();
                 App_Attendance attend = new App_Attendance()
                 {

@@ -94,9 +94,9 @@ namespace Solmedex.Views {
             if (entDate.Text != "" && entDate.Text != null)
             {
                 MyDatePicker mdp = new MyDatePicker(Helpers.GlobalFunctions.ConvertPersianDate(entDate.Text));
-                var rd = await mdp.Show();
-                regDate = new DateTime(rd.Year, rd.Month, rd.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
-                entDate.Text = Helpers.GlobalFunctions.PersianDate(rd);
+                var pickedDate = await mdp.Show();
+                regDate = new DateTime(pickedDate.Year, pickedDate.Month, pickedDate.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
+                entDate.Text = Helpers.GlobalFunctions.PersianDate(pickedDate);
 
                 await GetAttends(regDate);
             };

@@ -110,10 +110,10 @@ namespace Solmedex.Views {
                 if (!string.IsNullOrEmpty(fileUrl))
                 {
 
-                    Services.ApiTeacher apiBs = new Services.ApiTeacher();
+                    Services.ApiTeacher apiTeacher = new Services.ApiTeacher();
                     Model.Tables.Edu_HomeWorkFile newhwFile = new Model.Tables.Edu_HomeWorkFile() {HomeWorkFile_ID = 0, HomeWorkFile_HomeWork_Ref= Homework_ID,   HomeWorkFile_Name=entName.Text,  HomeWorkFile_Path = fileUrl };
 
-                    var response = await apiBs.InsertHomeworkFileAsync(newhwFile, Helpers.Settings.AccessToken);
+                    var response = await apiTeacher.InsertHomeworkFileAsync(newhwFile, Helpers.Settings.AccessToken);
                     
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     if (response.IsSuccessStatusCode)

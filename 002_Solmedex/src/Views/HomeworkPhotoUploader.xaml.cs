@@ -102,13 +102,13 @@ namespace Solmedex.Views {
                 if (!string.IsNullOrEmpty(fileUrl))
                 {
 
-                    Services.ApiStudent apiBs = new Services.ApiStudent();
+                    Services.ApiStudent apiStudent = new Services.ApiStudent();
                     Model.Tables.Edu_HomeWorkStudentFile newhwFile = new Model.Tables.Edu_HomeWorkStudentFile();
                     newhwFile.HomeWorkStudentFile_HomeWorkStudent_Ref = HwStudent_ID;
                     newhwFile.HomeWorkStudentFile_Date = DateTime.Now;
                     newhwFile.HomeWorkStudentFile_Path = fileUrl;
 
-                    var response = await apiBs.SaveHomeworkStudentFileAsync(  newhwFile, Helpers.Settings.AccessToken);
+                    var response = await apiStudent.SaveHomeworkStudentFileAsync(  newhwFile, Helpers.Settings.AccessToken);
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     if (response.IsSuccessStatusCode)
                     {

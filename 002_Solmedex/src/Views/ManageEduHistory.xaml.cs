@@ -203,17 +203,17 @@ namespace Solmedex.Views
 
 
             }
-            catch (Exception ez)
+            catch (Exception ex)
             {
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
-                if (ez.Message.Contains("401"))
+                if (ex.Message.Contains("401"))
                 {
 
                     await this.Navigation.PushAsync(new Login());
                 }
                 else
                 {
-                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است" + ez.Message);
+                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است" + ex.Message);
                 }
             }
         }
