@@ -42,11 +42,11 @@ namespace Solmedex.Messaging
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 try
                 {
-                    var s = new ApiUsers();
+                    var apiUsers = new ApiUsers();
                     DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                    var msg = await s.SelectUserMessagesCountAsync(Settings.User_ID, "2", Settings.Company_ID, "0", "null", Settings.AccessToken);
-                    this.ItemsCount = msg;
-                    this.FooterIsVisible = msg == 0;
+                    var count = await apiUsers.SelectUserMessagesCountAsync(Settings.User_ID, "2", Settings.Company_ID, "0", "null", Settings.AccessToken);
+                    this.ItemsCount = count;
+                    this.FooterIsVisible = count == 0;
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     Items = new InfiniteScrollCollection<Pub_MessageUser>
                     {
@@ -60,7 +60,7 @@ namespace Solmedex.Messaging
                                 int pageNumber = Items.Count / PageSize;
                                 pageNumber++;
 
-                                var items = await s.SelectUserMessagesAsync(pageNumber.ToString(), PageSize.ToString(), Settings.User_ID, "2", Settings.Company_ID, "0", Settings.AccessToken);
+                                var items = await apiUsers.SelectUserMessagesAsync(pageNumber.ToString(), PageSize.ToString(), Settings.User_ID, "2", Settings.Company_ID, "0", Settings.AccessToken);
                                 return items.Where(i => !Items.Any(m => m.Message_UserID == i.Message_UserID));
                             }
                             finally
@@ -103,7 +103,7 @@ namespace Solmedex.Messaging
         async void btnDelete_Clicked(object sender, EventArgs e)
         {
 
-            bool answer = await DisplayAlert("اخطار", "آیا این پیام به حذف شده ها منتقل شود؟", "بله", "خیر"); ;
+            bool answer = await DisplayAlert("اخطار", "آیا این پیام به حذف شده ها منتقل شود؟", "بله", "خیر");
 
             if (!answer)
             {
@@ -114,10 +114,10 @@ namespace Solmedex.Messaging
             {
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                var s = new ApiUsers();
+                var apiUsers = new ApiUsers();
                 var selectedMsg = (sender as Button).BindingContext as Pub_MessageUser;
-                var rowIndex = long.Parse((sender as Button).CommandParameter.ToString());
-                var result = await s.DeleteMessageUserAsync(rowIndex.ToString(), Settings.AccessToken);
+                var messageUserId = long.Parse((sender as Button).CommandParameter.ToString());
+                var result = await apiUsers.DeleteMessageUserAsync(messageUserId.ToString(), Settings.AccessToken);
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 if (result == "1")
                 {

@@ -102,9 +102,9 @@ namespace Solmedex.Messaging
         }
         async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            var label = sender as Frame;
+            var frame = sender as Frame;
 
-            var ClassId = (label.FindByName<Label>("lblClassID")).Text;
+            var ClassId = frame.FindByName<Label>("lblClassID").Text;
 
             SelectStudentPage select = new SelectStudentPage(FirstRecipientList, this.Navigation, ClassId);
             var data = await select.Show();

@@ -100,7 +100,7 @@ namespace Solmedex.Teacher
         {
 
 
-            string ID = ((((sender as Frame).FindByName("lblClassID") as Label)).Text);
+            string ID = ((sender as Frame).FindByName("lblClassID") as Label).Text;
 
             await Navigation.PushAsync(new ClassRoomsPage(ID));
 
@@ -133,9 +133,9 @@ namespace Solmedex.Teacher
                         FooterIsVisible = true;
                         BindingContext = null;
                         BindingContext = this;
-                        List<OnlineClass> onlinelassList = new List<OnlineClass>();
-                        onlinelassList.Clear();
-                        ClassesListView.ItemsSource = onlinelassList;
+                        List<OnlineClass> onlineClassList = new List<OnlineClass>();
+                        onlineClassList.Clear();
+                        ClassesListView.ItemsSource = onlineClassList;
                     }
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
 
@@ -169,14 +169,14 @@ namespace Solmedex.Teacher
 
                     string DepartmentID = (pickerDepartment.SelectedItem as Pub_Department).Department_ID.ToString();
                     string TermID = (pickerTerm.SelectedItem as Edu_Term).Term_ID.ToString();
-                    var onlinelassList = new List<OnlineClass>();
-                    onlinelassList = await request.SelectAllOnlineClassAsync(Settings.Customer_ID,
+                    var onlineClassList = new List<OnlineClass>();
+                    onlineClassList = await request.SelectAllOnlineClassAsync(Settings.Customer_ID,
                         DepartmentID, TermID,Settings.Branch_ID, Settings.AccessToken);
 
 
-                    ClassesListView.ItemsSource = onlinelassList;
+                    ClassesListView.ItemsSource = onlineClassList;
 
-                    FooterIsVisible = onlinelassList.Count > 0 ? false : true;
+                    FooterIsVisible = onlineClassList.Count > 0 ? false : true;
 
                     BindingContext = null;
                     BindingContext = this;

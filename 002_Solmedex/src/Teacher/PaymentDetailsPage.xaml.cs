@@ -38,8 +38,7 @@ namespace Solmedex.Teacher
                 }
                 else
                 {
-                    var toast_13 = "اینترنت شما قطع است";
-                    DependencyService.Get<IMessage>().ShortTime(toast_13);
+                    DependencyService.Get<IMessage>().ShortTime("اینترنت شما قطع است");
                 }
             }
         }
@@ -50,8 +49,8 @@ namespace Solmedex.Teacher
             {
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                var obj = new ApiTeacher();
-                var result =await obj.SelectPersonelPaymentDetailsAsync(((BindingContext as PersonelPayment).PersonelPayments_ID).ToString(),Helpers.Settings.AccessToken);
+                var apiTeacher = new ApiTeacher();
+                var result =await apiTeacher.SelectPersonelPaymentDetailsAsync(((BindingContext as PersonelPayment).PersonelPayments_ID).ToString(),Settings.AccessToken);
                 PaymentDetailListView.ItemsSource = result;
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
             }
@@ -81,24 +80,24 @@ namespace Solmedex.Teacher
                 {
                     DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                     DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                    var obj = new ApiCustomer();
-                    var result = await obj.ConfirmPaymentAsync(((BindingContext as PersonelPayment).PersonelPayments_ID).ToString(), "1",Settings.AccessToken,"no");
+                    var apiCustomer = new ApiCustomer();
+                    var result = await apiCustomer.ConfirmPaymentAsync(((BindingContext as PersonelPayment).PersonelPayments_ID).ToString(), "1",Settings.AccessToken,"no");
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     if (result.IsSuccessStatusCode)
                     {
-                        var x= BindingContext as PersonelPayment;
-                        x.PersonelPayments_TeacherConfirmed = 1;
+                        var payment = BindingContext as PersonelPayment;
+                        payment.PersonelPayments_TeacherConfirmed = 1;
                         BindingContext = null;
-                        BindingContext = x;
+                        BindingContext = payment;
 
                         await DisplayAlert("پیام", "تایید محاسبه حقوق شما با موفقیت ثبت شد", "تایید");
                         MessagingCenter.Send<PaymentDetailsPage>(this, "RefreshPersPayment");
                     }
                     else
                     {
-                        var res_be = result.Content.ReadAsStringAsync().Result;
-                        res_be = res_be.Replace(@"\", "").Trim('"');
-                        await DisplayAlert("خطا", res_be, "تایید");
+                        var message = result.Content.ReadAsStringAsync().Result;
+                        message = message.Replace(@"\", "").Trim('"');
+                        await DisplayAlert("خطا", message, "تایید");
                     }
 
                 }
@@ -131,16 +130,16 @@ namespace Solmedex.Teacher
             {
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                var obj = new ApiCustomer();
-                var res = await obj.ConfirmPaymentAsync(((BindingContext as PersonelPayment).PersonelPayments_ID).ToString(), "2", Settings.AccessToken, result);
+                var apiCustomer = new ApiCustomer();
+                var res = await apiCustomer.ConfirmPaymentAsync(((BindingContext as PersonelPayment).PersonelPayments_ID).ToString(), "2", Settings.AccessToken, result);
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 if (res.IsSuccessStatusCode)
                 {
-                    var x = BindingContext as PersonelPayment;
-                    x.PersonelPayments_TeacherConfirmed = 2;
-                    x.PersonelPayments_Description = result;
+                    var payment = BindingContext as PersonelPayment;
+                    payment.PersonelPayments_TeacherConfirmed = 2;
+                    payment.PersonelPayments_Description = result;
                     BindingContext = null;
-                    BindingContext = x;
+                    BindingContext = payment;
 
 
                     MessagingCenter.Send<PaymentDetailsPage>(this, "RefreshPersPayment");
@@ -148,9 +147,9 @@ namespace Solmedex.Teacher
                 }
                 else
                 {
-                    var res_be = res.Content.ReadAsStringAsync().Result;
-                    res_be = res_be.Replace(@"\", "").Trim('"');
-                    await DisplayAlert("خطا", res_be, "تایید");
+                    var message = res.Content.ReadAsStringAsync().Result;
+                    message = message.Replace(@"\", "").Trim('"');
+                    await DisplayAlert("خطا", message, "تایید");
                 }
 
             }

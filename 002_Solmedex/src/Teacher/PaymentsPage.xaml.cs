@@ -48,8 +48,7 @@ namespace Solmedex.Teacher
                 }
                 else
                 {
-                    var toast_13 = "اینترنت شما قطع است";
-                    DependencyService.Get<IMessage>().ShortTime(toast_13);
+                    DependencyService.Get<IMessage>().ShortTime("اینترنت شما قطع است");
                 }
             }
         }
@@ -60,8 +59,8 @@ namespace Solmedex.Teacher
             {
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                var obj = new ApiTeacher();
-                var result =await obj.SelectAllPersonelPaymentAsync(Settings.Company_ID, Settings.Branch_ID, Settings.Customer_ID,Helpers.Settings.AccessToken);
+                var apiTeacher = new ApiTeacher();
+                var result =await apiTeacher.SelectAllPersonelPaymentAsync(Settings.Company_ID, Settings.Branch_ID, Settings.Customer_ID,Settings.AccessToken);
                 if (result!=null)
                 {
                     FinalSalary = result.Sum(x=>x.Payable).ToString("N0");
@@ -91,10 +90,10 @@ namespace Solmedex.Teacher
 
         private async void Handle_Clicked(object sender, EventArgs e)
         {
-            var obj = (sender as Frame).BindingContext as PersonelPayment;
+            var payment = (sender as Frame).BindingContext as PersonelPayment;
             var page = new PaymentDetailsPage
             {
-                BindingContext = obj
+                BindingContext = payment
             };
             await Navigation.PushAsync(page);
         }
