@@ -94,14 +94,14 @@ namespace Solmedex
                 ApiUsers apiUsers = new ApiUsers();
                 var cID = (pickerCompany.SelectedItem as Pub_Company).Company_ID;
                 appModules = await apiUsers.SelectModulesAsync(cID.ToString(), Helpers.Settings.AccessToken);
-                List<Pub_Branch> brnaches =
+                List<Pub_Branch> branches =
                     await apiCustomer.SelectAllCustomerBranchWithKindAsync(Helpers.Settings.Username,
                     cID, Helpers.Settings.AccessToken, "1");
-                pickerBranch.ItemsSource = brnaches;
-                ApiBase ser = new ApiBase();
-                string uu = await ser.GetCompanyMoneyUnitAsync(cID.ToString());
-                Helpers.Settings.MoneyUnit = uu;
-                Helpers.Settings.MoneyUnitText = uu == "0" ? "ریال" : "تومان";
+                pickerBranch.ItemsSource = branches;
+                ApiBase apiBase = new ApiBase();
+                string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(cID.ToString());
+                Helpers.Settings.MoneyUnit = moneyUnit;
+                Helpers.Settings.MoneyUnitText = moneyUnit == "0" ? "ریال" : "تومان";
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
             }
             catch (Exception ex)
@@ -130,14 +130,14 @@ namespace Solmedex
                 ApiUsers apiUsers = new ApiUsers();
                 var cID = (pickerCompany.SelectedItem as Pub_Company).Company_ID;
                 appModules = await apiUsers.SelectModulesAsync(cID.ToString(), Helpers.Settings.AccessToken);
-                List<Pub_Branch> brnaches =
+                List<Pub_Branch> branches =
                     await apiCustomer.SelectAllCustomerBranchWithKindAsync(Helpers.Settings.Username,
                     cID, Helpers.Settings.AccessToken, "2");
-                pickerBranch.ItemsSource = brnaches;
-                ApiBase ser = new ApiBase();
-                string uu = await ser.GetCompanyMoneyUnitAsync(cID.ToString());
-                Helpers.Settings.MoneyUnit = uu;
-                Helpers.Settings.MoneyUnitText = uu == "0" ? "ریال" : "تومان";
+                pickerBranch.ItemsSource = branches;
+                ApiBase apiBase = new ApiBase();
+                string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(cID.ToString());
+                Helpers.Settings.MoneyUnit = moneyUnit;
+                Helpers.Settings.MoneyUnitText = moneyUnit == "0" ? "ریال" : "تومان";
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
             }
             catch (Exception ex)
@@ -170,20 +170,20 @@ namespace Solmedex
                     appModules = await apiUsers.SelectModulesAsync(cID.ToString(), Helpers.Settings.AccessToken);
                     if (Helpers.Settings.ShowType == "1")
                     {
-                        List<Pub_Branch> brnaches =
+                        List<Pub_Branch> branches =
                             await apiCustomer.SelectAllCustomerBranchWithKindAsync(Helpers.Settings.Username,
                             cID, Helpers.Settings.AccessToken, "1");
-                        pickerBranch.ItemsSource = brnaches;
+                        pickerBranch.ItemsSource = branches;
                     }
                     else
                     {
-                        List<Pub_Branch> brnaches = await apiCustomer.SelectAllCustomerBranchAsync(Helpers.Settings.Username, cID, Helpers.Settings.AccessToken);
-                        pickerBranch.ItemsSource = brnaches;
+                        List<Pub_Branch> branches = await apiCustomer.SelectAllCustomerBranchAsync(Helpers.Settings.Username, cID, Helpers.Settings.AccessToken);
+                        pickerBranch.ItemsSource = branches;
                     }
-                    ApiBase ser = new ApiBase();
-                    string uu = await ser.GetCompanyMoneyUnitAsync(cID.ToString());
-                    Helpers.Settings.MoneyUnit = uu;
-                    Helpers.Settings.MoneyUnitText = uu == "0" ? "ریال" : "تومان";
+                    ApiBase apiBase = new ApiBase();
+                    string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(cID.ToString());
+                    Helpers.Settings.MoneyUnit = moneyUnit;
+                    Helpers.Settings.MoneyUnitText = moneyUnit == "0" ? "ریال" : "تومان";
                 }
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
             }

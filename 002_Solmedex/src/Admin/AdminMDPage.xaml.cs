@@ -25,7 +25,7 @@ namespace Solmedex.Admin
             if (item == null)
                 return;
 
-            if (item.CommadName == "logout")
+            if (item.CommandName == "logout")
             {
                 var answer = await DisplayAlert("اخطار", "آیا می خواهید از ناحیه کاربری خارج شوید؟", "بله", "خیر");
                 if (answer == true)
@@ -40,7 +40,7 @@ namespace Solmedex.Admin
                     return;
                 }
             }
-            else if (item.CommadName == "dashboard")
+            else if (item.CommandName == "dashboard")
             {
                 Detail = new NavigationPage(new AdminMDPageDetail(() => OnToggleRequest()));
 

@@ -46,8 +46,7 @@ namespace Solmedex.Admin
 
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
-                    var notConnectTOInternet = "اینترنت شما قطع است";
-                    DependencyService.Get<IMessage>().ShortTime(notConnectTOInternet);
+                    DependencyService.Get<IMessage>().ShortTime("اینترنت شما قطع است");
                     return;
                 }
                 else
@@ -80,8 +79,7 @@ namespace Solmedex.Admin
             catch
             {
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
-                var faild = "متاسفانه خطایی رخ داده است";
-                DependencyService.Get<IMessage>().LongTime(faild);
+                DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
             }
         }
 

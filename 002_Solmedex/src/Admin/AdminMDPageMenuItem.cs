@@ -12,6 +12,6 @@ namespace Solmedex.Admin
         public string Title { get; set; }
         public string Icon { get; set; }
         public Type TargetType { get; set; }
-        public string CommadName { get; set; }
+        public string CommandName { get; set; }
     }
 }

@@ -67,9 +67,9 @@ namespace Solmedex.Admin
         private async void TapDatePicker_Tapped(object sender, EventArgs e)
         {
             MyDatePicker mdp = new MyDatePicker(GlobalFunctions.ConvertPersianDate(entDate.Text));
-            var rd = await mdp.Show();
-            entDate.Text = GlobalFunctions.PersianDate(rd);
-            await GetAttends(rd);
+            var pickedDate = await mdp.Show();
+            entDate.Text = GlobalFunctions.PersianDate(pickedDate);
+            await GetAttends(pickedDate);
         }
     }
 }
